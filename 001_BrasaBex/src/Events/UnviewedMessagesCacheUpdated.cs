@@ -1,0 +1,9 @@
+using Prism.Events;
+
+namespace BrasaBex.Events
+{
+    /// <summary>
+    /// Raised with no payload after the cache changes.
+    /// </summary>
+    public class UnviewedMessagesCacheUpdated : PubSubEvent { }
+}
