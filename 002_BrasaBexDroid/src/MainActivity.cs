@@ -71,7 +71,7 @@ namespace BrasaBex.Droid
             // For example, 1080 x 2340 px at density 2.75 gives 392 x 850 dp, because the cast
             // truncates 850.9.
             Views.Scaler.Scaler.Initialize(new Size(contentWidthInDp, contentHeightInDp));
-            Forms.Init(this, bundle);
+            Xamarin.Forms.Forms.Init(this, bundle);
             LoadApplication(new App(new AndroidInitializer()));
 
             Log.Debug(LPMessageSDK.SDKVersion);

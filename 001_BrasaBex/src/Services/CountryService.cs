@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BrasaBex.Contracts;
 using BrasaBex.Repository.Local;
 using BrasaBex.Repository.Models;
 

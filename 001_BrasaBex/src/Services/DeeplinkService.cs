@@ -2,12 +2,9 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BrasaBex.Common;
-using BrasaBex.Contracts;
 using BrasaBex.Events;
-using BrasaBex.Pages.Common;
-using BrasaBex.Pages.Menu;
-using BrasaBex.Repository.BackEnd.Models;
 using BrasaBex.Repository.Models;
+using BrasaBex.Views;
 using Prism.Navigation;
 
 namespace BrasaBex.Services

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using BrasaBex.Common;
-using BrasaBex.Contracts;
 using BrasaBex.Models;
 using BrasaBex.Repository.Models;
 using Plugin.Geolocator;

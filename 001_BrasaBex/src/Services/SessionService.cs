@@ -12,7 +12,6 @@ using BrasaBex.Common;
 using BrasaBex.Events;
 using BrasaBex.Models;
 using BrasaBex.Repository;
-using BrasaBex.Repository.Extensions;
 using BrasaBex.Repository.Models;
 using Newtonsoft.Json;
 using Prism.Events;

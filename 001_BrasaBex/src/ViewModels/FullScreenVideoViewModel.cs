@@ -17,6 +17,7 @@ namespace BrasaBex.ViewModels
 
 		private string videoUrl;
 		private bool displayVideoControls;
+		private double volume = 1;
 		private CancellationTokenSource cancelDisplayVideoControlsTimer;
 		private ICommand toggleDisplayControlsCommand;
 		private ICommand closeVideoCommand;
@@ -42,6 +43,12 @@ namespace BrasaBex.ViewModels
 		{
 			get => videoUrl;
 			set => SetProperty(ref videoUrl, value);
+		}
+
+		public double Volume
+		{
+			get => volume;
+			set => SetProperty(ref volume, value);
 		}
 
 		public bool DisplayVideoControls

@@ -78,7 +78,7 @@ namespace BrasaBex.ViewModels
                 new MenuItemViewModel(NavigationService, Analytics, browserService, deeplinkService, OnItemTappedCommand, new MenuItem()
                 {
                     Title = Strings.Settings,
-                    Url = "lclifestyle://SettingsPage",
+                    Url = "galmelor://SettingsPage",
                     ItemType = MenuItemType.Link
                 })
             };

@@ -38,6 +38,7 @@ namespace BrasaBex.ViewModels
         public readonly ICommand startChatCommand;
         public ICommand StartChatCommand { get; private set; }
         public ICommand LoadMoreNotificationsCommand { get; private set; }
+        public ICommand TemporaryEmptyStateCommand { get; private set; }
 
         private bool isInitialLoad = true;
 
@@ -72,6 +73,7 @@ namespace BrasaBex.ViewModels
             StartChatCommand = new AsyncCommand((Func<Task>)OpenChat);
             LoadMoreNotificationsCommand = new AsyncCommand((Func<Task>)LoadMoreNotifications, () => hasNextPage);
             OpenChatButtonTitle = Strings.OpenLiveChat;
+            RefreshContentCommand = TemporaryEmptyStateCommand = new Prism.Commands.DelegateCommand(RefreshContent);
 
             this.eventAggregator.GetEvent<PushNotificationPublishedEvent>().Subscribe(RefreshContent);
             this.eventAggregator.GetEvent<OnChatClosedEvent>().Subscribe(OnChatClosed);

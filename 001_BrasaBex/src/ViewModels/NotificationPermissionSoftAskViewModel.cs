@@ -79,7 +79,7 @@ namespace BrasaBex.ViewModels
 
             // The token fetch and the hard-ask analytics run after the system prompt, whatever the
             // user answered.
-            await permissionService.RequestNotificationPermission(softAskAccepted: true)
+            await permissionService.RequestNotificationPermission(forceHardAsk: true)
                 .ContinueWith(t =>
                 {
                     pushNotificationsService.GetPushNotificationToken();

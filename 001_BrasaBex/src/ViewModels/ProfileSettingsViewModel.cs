@@ -16,7 +16,7 @@ namespace BrasaBex.ViewModels
     /// Edits the member profile; leaving the page validates the fields and saves changes, and the
     /// user cannot go back while a field is invalid or the save fails.
     /// </summary>
-    public class ProfileSettingsViewModel : UserProfileViewModel, IConfirmNavigateBack
+    public class ProfileSettingsViewModel : UserProfileViewModel, ViewModelBase.IConfirmNavigateBack
     {
         private readonly IUserProfileService profileService;
         private readonly IPageDialogService dialogService;

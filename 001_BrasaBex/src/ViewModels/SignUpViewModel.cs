@@ -158,7 +158,7 @@ namespace BrasaBex.ViewModels
             // Only with permission can a token be fetched; otherwise no session is opened here.
             if (permissionStatus == PermissionStatus.Granted || permissionStatus == PermissionStatus.Provisional)
             {
-                await permissionService.RequestNotificationPermission(softAskAccepted: false);
+                await permissionService.RequestNotificationPermission(forceHardAsk: false);
                 var token = pushNotificationsService.GetPushNotificationToken();
 
                 // Getting push notification token on MS for Android, it's taking a bit longer to generate the token than in the other platforms. We'll sometimes get an empty token 

@@ -6,8 +6,6 @@ using Prism.Ioc;
 using Prism.Navigation;
 using BrasaBex.Common;
 using System.Timers;
-using FFImageLoading;
-using FFImageLoading.Work;
 
 namespace BrasaBex.Views
 {

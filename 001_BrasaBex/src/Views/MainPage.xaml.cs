@@ -9,7 +9,6 @@ using static BrasaBex.ViewModels.ViewModelBase;
 
 namespace BrasaBex.Views
 {
-    [XamlFilePath("Views/MainPage.xaml")]
     public partial class MainPage : TabbedPage
     {
         private readonly Stack<Page> tabStack;

@@ -1,7 +1,5 @@
 using BrasaBex.Common;
 using BrasaBex.Models;
-using BrasaBex.Services.API;
-using BrasaBex.Services.Core;
 using BrasaBex.ViewModels;
 using BrasaBex.Views.Behaviors;
 using BrasaBex.Views.Controls;
@@ -22,6 +20,10 @@ namespace BrasaBex.Views
     /// </summary>
     public partial class NotificationCenterPage : BaseHomePage
     {
+        private NotificationCenterPage thisPage;
+
+        private object LoadStickyHeaderTemplate() => new ac { parentValues = new object[] { this } }.LoadDataTemplate();
+
         /// <summary>
         /// Indexer lookup on the application-wide dictionary, so a missing key throws instead of
         /// returning null.
@@ -38,6 +40,8 @@ namespace BrasaBex.Views
         private void InitializeComponent()
         {
             thisPage = this;
+            global::Xamarin.Forms.Internals.NameScope.SetNameScope(this, new global::Xamarin.Forms.Internals.NameScope());
+            global::Xamarin.Forms.Internals.NameScope.GetNameScope(this).RegisterName("thisPage", this);
 
             var resources = new ResourceDictionary();
             resources.Add("ConciergeMessage", new FileImageSource { File = "conciergeMessage.png" });

@@ -7,11 +7,7 @@ namespace BrasaBex.Views
 {
     public partial class NotificationCenterPage : BaseHomePage
     {
-        public ICommand RefreshCommand { get; set; }
-		public static readonly BindableProperty RefreshCommandProperty =
-            BindableProperty.Create("RefreshCommand", typeof(ICommand), typeof(NotificationCenterPage), null, BindingMode.OneWay);
-
-        private ViewCell CreateNotificationCell()
+        private ViewCell LoadNotificationsListItemTemplate()
         {
             // The top margin of 10 and right margin of 20 match the item's margin, so the strip
             // lines up behind the item's top and right edges.

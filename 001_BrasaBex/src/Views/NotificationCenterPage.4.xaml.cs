@@ -15,7 +15,7 @@ namespace BrasaBex.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationCenterPage : BaseHomePage
     {
-        private object CreateConciergeView()
+        private object LoadPageHeaderTemplate()
         {
             var grid = new Grid
             {
@@ -65,17 +65,6 @@ namespace BrasaBex.Views
             grid.Children.Add(bodyLabel);
 
             return grid;
-        }
-
-        /// <summary>
-        /// Page resources are checked first so a page entry overrides the app-wide one. A key
-        /// missing from both makes the application indexer throw.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
     }
 }

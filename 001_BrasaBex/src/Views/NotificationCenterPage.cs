@@ -2,6 +2,8 @@ namespace BrasaBex.Views {
     public partial class NotificationCenterPage : global::BrasaBex.Views.BaseHomePage {
 
         private sealed partial class ac {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one list header row: chat button on top, then a row with the section title on
             /// the left and the new-notification counter on the right.

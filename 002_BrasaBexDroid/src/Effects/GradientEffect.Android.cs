@@ -202,7 +202,7 @@ namespace BrasaBex.Droid.Effects
 
             /// <summary>
             /// Called whenever the drawable's size changes; the orientation's 0..1 points are
-            /// scaled to pixels. For example TopLeft on 200x100 runs from (0,0) to (200,100).
+            /// scaled to pixels. For example Diagonal on 200x100 runs from (0,0) to (200,100).
             /// </summary>
             public override Shader? Resize(int width, int height)
             {

@@ -14,11 +14,11 @@ namespace BrasaBex.Droid.Effects
         {
             switch (orientation)
             {
-                case GradientEffectOrientation.Top:
+                case GradientEffectOrientation.Vertical:
                     return new PointF(0.5f, 0f);
-                case GradientEffectOrientation.TopLeft:
+                case GradientEffectOrientation.Diagonal:
                     return new PointF(0f, 0f);
-                case GradientEffectOrientation.TopRight:
+                case GradientEffectOrientation.AntiDiagonal:
                     return new PointF(1f, 0f);
                 default:
                     return new PointF(0f, 0.5f);
@@ -26,17 +26,17 @@ namespace BrasaBex.Droid.Effects
         }
 
         /// <summary>
-        /// TopRight ends at the bottom left, so it runs diagonally the other way from TopLeft.
+        /// AntiDiagonal ends at the bottom left, so it runs diagonally the other way from Diagonal.
         /// </summary>
         public static PointF ToEndPoint(this GradientEffectOrientation orientation)
         {
             switch (orientation)
             {
-                case GradientEffectOrientation.Top:
+                case GradientEffectOrientation.Vertical:
                     return new PointF(0.5f, 1f);
-                case GradientEffectOrientation.TopLeft:
+                case GradientEffectOrientation.Diagonal:
                     return new PointF(1f, 1f);
-                case GradientEffectOrientation.TopRight:
+                case GradientEffectOrientation.AntiDiagonal:
                     return new PointF(0f, 1f);
                 default:
                     return new PointF(1f, 0.5f);

@@ -11,7 +11,7 @@ using BrasaBex.Views.Effects;
 using Android.App;
 
 [assembly: ResolutionGroupName("BrasaBex")]
-[assembly: ExportEffect(typeof(RoundedCornersPlatformEffect), nameof(RoundedCornersEffect))]
+[assembly: ExportEffect(typeof(RoundedCornersPlatformEffect), RoundedCornersEffect.EXPORT_NAME)]
 namespace BrasaBex.Droid.Effects
 {
     /// <summary>

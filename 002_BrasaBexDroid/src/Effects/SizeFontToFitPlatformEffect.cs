@@ -9,7 +9,7 @@ using Xamarin.Forms.Platform.Android;
 using BrasaBex.Droid.Effects;
 using View = Android.Views.View;
 
-[assembly:ExportEffect(typeof(SizeFontToFitPlatformEffect), nameof(SizeFontToFitPlatformEffect))]
+[assembly:ExportEffect(typeof(SizeFontToFitPlatformEffect), BrasaBex.Views.Effects.SizeFontToFitEffect.EffectExportName)]
 namespace BrasaBex.Droid.Effects
 {
     /// <summary>

@@ -13,7 +13,7 @@ namespace BrasaBex.Droid.PushNotification
     /// Publishes refreshed FCM tokens through Prism events and owns the notification channel id
     /// that the messaging service posts to.
     /// </summary>
-    [Service]
+    [Service(Exported = false)]
     [IntentFilter(new[] { "com.google.firebase.INSTANCE_ID_EVENT" })]
     public class LCFirebaseIIDService : FirebaseInstanceIdService
     {

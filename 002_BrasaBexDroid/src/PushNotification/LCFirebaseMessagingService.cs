@@ -21,7 +21,7 @@ namespace BrasaBex.Droid.PushNotification
     /// Turns FCM data messages into local notifications. The tag comes from notificationId and
     /// defaults to "chat", so PushNotificationPlatformService can dismiss them by tag.
     /// </summary>
-    [Service]
+    [Service(Exported = false)]
     [IntentFilter(new[] {"com.google.firebase.MESSAGING_EVENT"})]
     public class LCFirebaseMessagingService : FirebaseMessagingService
     {

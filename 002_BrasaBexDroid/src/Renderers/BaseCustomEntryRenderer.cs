@@ -8,6 +8,7 @@ using Android.Graphics;
 using System.Text.RegularExpressions;
 using Android.Views;
 
+[assembly: ExportRenderer(typeof(Entry), typeof(BrasaBex.Droid.Renderers.BaseCustomEntryRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     public class BaseCustomEntryRenderer : EntryRenderer

@@ -12,6 +12,7 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(MainPage), typeof(BrasaBex.Droid.Renderers.BottomNavTabbedPageRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     /// <summary>

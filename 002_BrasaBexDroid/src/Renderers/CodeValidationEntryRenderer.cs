@@ -6,6 +6,7 @@ using Android.Widget;
 using BrasaBex.Views.Controls;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CodeValidationEntry), typeof(BrasaBex.Droid.Renderers.CodeValidationEntryRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     /// <summary>

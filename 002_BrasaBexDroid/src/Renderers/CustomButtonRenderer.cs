@@ -5,6 +5,7 @@ using BrasaBex.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Button), typeof(CustomButtonRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     /// <summary>

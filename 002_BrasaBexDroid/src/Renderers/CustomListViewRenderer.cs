@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.ListView), typeof(BrasaBex.Droid.Renderers.CustomListViewRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     /// <summary>

@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Picker = BrasaBex.Views.Controls.Picker;
 
+[assembly: ExportRenderer(typeof(Picker), typeof(CustomPickerRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     /// <summary>

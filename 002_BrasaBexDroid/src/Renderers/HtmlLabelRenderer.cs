@@ -16,6 +16,7 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(HtmlLabel), typeof(BrasaBex.Droid.Renderers.HtmlLabelRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     /// <summary>

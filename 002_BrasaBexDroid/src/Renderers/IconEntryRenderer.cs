@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(IconEntry), typeof(BrasaBex.Droid.Renderers.IconEntryRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     /// <summary>
@@ -64,11 +65,11 @@ namespace BrasaBex.Droid.Renderers
 
         private void SetIcon()
         {
-            // Shown when an icon is named and mode is Indefinite, or mode is OnlyWithText and
+            // Shown when an icon is named and mode is Always, or mode is WhenNotEmpty and
             // there is text; otherwise the drawable and touch listener are both removed.
             if (!string.IsNullOrWhiteSpace(Entry.Icon) &&
-                (Entry.IconDisplayMode == IconEntry.DisplayMode.Indefinite
-                || Entry.IconDisplayMode == IconEntry.DisplayMode.OnlyWithText && !string.IsNullOrEmpty(Entry.Text)))
+                (Entry.IconDisplayMode == IconEntry.DisplayMode.Always
+                || Entry.IconDisplayMode == IconEntry.DisplayMode.WhenNotEmpty && !string.IsNullOrEmpty(Entry.Text)))
             {
                 Control.SetCompoundDrawablesWithIntrinsicBounds(null, null, GetDrawable(Entry.Icon, Entry.IconWidth, Entry.IconHeight), null);
                 Control.SetOnTouchListener(new OnTouchListener(Entry.OnIconTapped));

@@ -7,12 +7,13 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using BrasaBex.Droid.Renderers;
-using BrasaBex.ViewModels.ViewModelBase;
+using static BrasaBex.ViewModels.ViewModelBase;
 using BrasaBex.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
+[assembly: ExportRenderer(typeof(NavigationBarPage), typeof(NavigationBarRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     /// <summary>

@@ -8,6 +8,7 @@ using BrasaBex.Views.Templates;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(SwipeableView), typeof(SwipeableViewRenderer))]
 namespace BrasaBex.Droid.Renderers
 {
     /// <summary>

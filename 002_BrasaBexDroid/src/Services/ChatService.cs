@@ -1,6 +1,5 @@
 using BrasaBex.Analytics;
 using BrasaBex.Events;
-using BrasaBex.Helpers;
 using BrasaBex.Repository.Models;
 using BrasaBex.Services;
 using Prism.Events;

@@ -1,5 +1,4 @@
 using System;
-using BrasaBex.Helpers;
 using BrasaBex.Services;
 using Xamarin.Forms;
 

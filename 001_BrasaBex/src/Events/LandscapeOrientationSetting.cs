@@ -1,0 +1,8 @@
+namespace BrasaBex.Events
+{
+    public enum LandscapeOrientationSetting
+    {
+        Allow,
+        Prevent
+    }
+}

@@ -1,0 +1,11 @@
+namespace BrasaBex.Models
+{
+    public enum PermissionStatus
+    {
+        Granted,
+        Denied,
+        NotDetermined,
+        Provisional,
+        Undetermined
+    }
+}

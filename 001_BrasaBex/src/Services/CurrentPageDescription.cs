@@ -1,0 +1,9 @@
+namespace BrasaBex.Services
+{
+    public enum CurrentPageDescription
+    {
+        Home,
+        NotificationCenter,
+        Settings
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace BrasaBex.Services
+{
+    public interface IConnectivityService
+    {
+        bool HasConnection();
+        IObservable<bool> ConnectivityState();
+        void DisplayConnectivityAlert();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using BrasaBex.Repository.Models;
+
+namespace BrasaBex.Services
+{
+    public interface ICountryService
+    {
+        Task<IEnumerable<Country>> GetCountriesListAsync();
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrasaBex.Services
+{
+    public interface ICurrentPageService
+    {
+        CurrentPageDescription GetCurrentPage();
+        void SetCurrentPage(CurrentPageDescription currentPage);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using BrasaBex.Repository.Models;
+
+namespace BrasaBex.Services
+{
+    public interface ILocationService
+    {
+        Task<DeviceLocation> GetLocationAsync();
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrasaBex.Services
+{
+    public interface IMapperContainer
+    {
+        TTo Map<TFrom, TTo>(TFrom obj);
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrasaBex.Views
+{
+    public partial class ContentListPage : BasePage
+    {
+        public ContentListPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

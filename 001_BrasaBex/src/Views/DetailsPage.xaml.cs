@@ -1,0 +1,10 @@
+namespace BrasaBex.Views
+{
+    public partial class DetailsPage : BasePage
+    {
+        public DetailsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrasaBex.Views
+{
+    public partial class LicensesPage : BasePage
+    {
+        public LicensesPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

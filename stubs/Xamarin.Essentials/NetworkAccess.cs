@@ -1,0 +1,13 @@
+// Stands in for Xamarin.Essentials' NetworkAccess (the Xamarin.Essentials package), with the
+// package's values.
+namespace Xamarin.Essentials
+{
+    public enum NetworkAccess
+    {
+        Unknown = 0,
+        None = 1,
+        Local = 2,
+        ConstrainedInternet = 3,
+        Internet = 4,
+    }
+}
