@@ -77,7 +77,7 @@ namespace BrasaBex.Common
         public static readonly string SettingsPage_NewOffersDescription = "Be told about new offers";
         public static readonly string ShareLocation = "Share location";
         public static readonly string ShareLocationMessage = "Share your location so we can suggest offers and venues near you.";
-        public static readonly string SignUp_AgreeToThe = "I agree to the";
+        public static readonly string SignUp_AgreeToThe = "I agree to the ";
         public static readonly string SignUp_Error_InvalidCreditCardNumber = "Please enter the first six digits of an eligible card";
         public static readonly string SignUp_Subtitle = "Enter your details to get started";
         public static readonly string SignUp_TermsAndConditions = "Terms and Conditions";
