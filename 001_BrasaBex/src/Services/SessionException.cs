@@ -12,7 +12,7 @@ namespace BrasaBex.Services
 
         public SessionErrorStatus ErrorStatus { get; }
 
-        public SessionException(string errorMessage)
+        public SessionException(string errorMessage) : base(errorMessage)
         {
             // The match is a case-insensitive prefix; the constant ends with a space, so the
             // server text must continue after it. A null message gives Unkown.

@@ -1,6 +1,5 @@
-// Stand-in for Prism.Forms (not served here): a view model implementing this hears when the app
-// goes to sleep and resumes while its page is on screen (PrismApplication forwards OnSleep and
-// OnResume).
+// Stand-in for Prism.Forms (not served here): Prism.AppModel, which the app imports; a view model
+// implementing this would hear the app sleep and resume, which no view model here does.
 namespace Prism.AppModel
 {
     public interface IApplicationLifecycleAware

@@ -1,7 +1,7 @@
 // Stand-in for Prism.DryIoc (not served here): the application base. It builds the container,
 // registers Prism's own services, lets the platform head and then the app register theirs (a
 // later registration wins), and then runs OnInitialized.
-using Prism.AppModel;
+using System.Linq;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Navigation;
@@ -27,6 +27,9 @@ namespace Prism.DryIoc
             NavigationService = new PageNavigationService(containerExtension, this, null);
             containerExtension.RegisterInstance(NavigationService);
 
+            // A modal page the device's back closed.
+            ModalPopped += (sender, e) => PageNavigationService.OnDevicePopped(e.Modal, MainPage?.Navigation.ModalStack.LastOrDefault() ?? MainPage);
+
             initializer?.RegisterTypes(containerExtension);
             RegisterTypes(containerExtension);
             OnInitialized();
@@ -43,23 +46,5 @@ namespace Prism.DryIoc
         protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
 
         protected abstract void OnInitialized();
-
-        protected override void OnResume()
-        {
-            base.OnResume();
-            foreach (var viewModel in PageNavigationService.ViewModelsOnScreen(this))
-            {
-                (viewModel as IApplicationLifecycleAware)?.OnResume();
-            }
-        }
-
-        protected override void OnSleep()
-        {
-            base.OnSleep();
-            foreach (var viewModel in PageNavigationService.ViewModelsOnScreen(this))
-            {
-                (viewModel as IApplicationLifecycleAware)?.OnSleep();
-            }
-        }
     }
 }

@@ -20,6 +20,9 @@ namespace Prism.Navigation
 
         private static readonly ConditionalWeakTable<Page, PageInfo> pageInfos = new ConditionalWeakTable<Page, PageInfo>();
 
+        // Navigations of this service under way; a pop outside them is the device's back.
+        private static int serviceNavigations;
+
         private readonly DryIocContainerExtension container;
         private readonly Application application;
         private readonly Page page;
@@ -44,6 +47,7 @@ namespace Prism.Navigation
         {
             try
             {
+                serviceNavigations++;
                 var absolute = name.StartsWith(AbsolutePrefix, StringComparison.OrdinalIgnoreCase) || name.StartsWith("/");
                 var path = absolute ? name.Substring(name.StartsWith("/") ? 1 : AbsolutePrefix.Length) : name;
                 var segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries).ToList();
@@ -110,6 +114,10 @@ namespace Prism.Navigation
             {
                 return new NavigationResult(false, ex);
             }
+            finally
+            {
+                serviceNavigations--;
+            }
         }
 
         /// <summary>
@@ -122,6 +130,7 @@ namespace Prism.Navigation
         {
             try
             {
+                serviceNavigations++;
                 parameters = parameters ?? new NavigationParameters();
                 var navigationPage = NavigationPageOf(page ?? Chain(TopPage()).LastOrDefault());
                 var modal = useModalNavigation
@@ -157,6 +166,10 @@ namespace Prism.Navigation
             {
                 return new NavigationResult(false, ex);
             }
+            finally
+            {
+                serviceNavigations--;
+            }
         }
 
         /// <summary>
@@ -166,6 +179,7 @@ namespace Prism.Navigation
         {
             try
             {
+                serviceNavigations++;
                 var navigationPage = NavigationPageOf(page ?? Chain(TopPage()).LastOrDefault());
                 if (navigationPage == null || navigationPage.Navigation.NavigationStack.Count < 2)
                 {
@@ -183,16 +197,10 @@ namespace Prism.Navigation
             {
                 return new NavigationResult(false, ex);
             }
-        }
-
-        /// <summary>
-        /// The view models of the pages on screen, outermost first.
-        /// </summary>
-        internal static IEnumerable<object> ViewModelsOnScreen(Application application)
-        {
-            var mainPage = application.MainPage;
-            var top = mainPage?.Navigation.ModalStack.LastOrDefault() ?? mainPage;
-            return ViewModelsOf(Chain(top));
+            finally
+            {
+                serviceNavigations--;
+            }
         }
 
         private static object ViewModelOf(Page page)
@@ -258,7 +266,19 @@ namespace Prism.Navigation
             return page != null && pageInfos.TryGetValue(page, out var info) ? info.Name : page?.GetType().Name;
         }
 
-        private void Returned(IEnumerable<Page> left, IEnumerable<Page> removed, Page returnedTo, NavigationParameters parameters)
+        /// <summary>
+        /// A page the device's back took off a stack (not this service): its view model hears
+        /// OnNavigatedFrom and is destroyed, and the page returned to hears it was navigated to.
+        /// </summary>
+        internal static void OnDevicePopped(Page left, Page returnedTo)
+        {
+            if (serviceNavigations == 0)
+            {
+                Returned(Chain(left), new[] { left }, returnedTo, new NavigationParameters());
+            }
+        }
+
+        private static void Returned(IEnumerable<Page> left, IEnumerable<Page> removed, Page returnedTo, NavigationParameters parameters)
         {
             foreach (var viewModel in ViewModelsOf(left))
             {
@@ -493,6 +513,11 @@ namespace Prism.Navigation
             }
 
             var newPage = (Page)container.Resolve(viewType);
+            if (newPage is NavigationPage navigationPage)
+            {
+                navigationPage.Popped += (sender, e) => OnDevicePopped(e.Page, navigationPage.CurrentPage);
+            }
+
             viewModelType = viewModelType ?? ConventionViewModelType(viewType);
 
             object viewModel = null;
