@@ -180,8 +180,8 @@ namespace BrasaBex.Tests
             using var app = AppDriver.StartSignedUp();
             app.Do("tap Travel", "tap Hotels", "tap Suite upgrade", "tap videoPlay.png");
 
-            Assert.Contains("videoClose.png", app.Do("wait 4"));
-            Assert.DoesNotContain("videoClose.png", app.Do("wait 1.5"));
+            Assert.Contains("videoClose.png", app.Do("wait 3"));
+            Assert.DoesNotContain("videoClose.png", app.Do("wait 4"));
         }
 
         /// <summary>

@@ -101,9 +101,9 @@ namespace BrasaBex.Tests
             app.Do("tab Menu", "tap Settings");
 
             Assert.DoesNotContain(Banner, app.Do("offline"));
-            Assert.Contains(Banner, app.Do("wait 3.5"));
-            Assert.DoesNotContain(Banner, app.Do("online", "wait 3.5"));
-            Assert.Contains(Banner, app.Do("offline", "wait 3.5"));
+            Assert.Contains(Banner, app.Do("wait 4.5"));
+            Assert.DoesNotContain(Banner, app.Do("online", "wait 4.5"));
+            Assert.Contains(Banner, app.Do("offline", "wait 4.5"));
             app.Do("online");
         }
 

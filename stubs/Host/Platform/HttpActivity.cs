@@ -1,5 +1,6 @@
-// Counts the app's HTTP requests still waiting for an answer (through the diagnostics events
-// HttpClient raises), so the host knows the app is still busy while a request is out.
+// Part of the Android stand-in host: counts the app's HTTP requests still waiting for an answer
+// (through the diagnostics events HttpClient raises), so the host knows the app is still busy
+// while a request is out.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

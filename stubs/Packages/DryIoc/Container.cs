@@ -26,8 +26,6 @@ namespace DryIoc
 
         void RegisterInstance(Type serviceType, object instance, object serviceKey = null);
 
-        bool IsRegistered(Type serviceType, object serviceKey = null);
-
         TService Resolve<TService>(object serviceKey = null);
 
         object Resolve(Type serviceType, object serviceKey = null);
@@ -84,14 +82,6 @@ namespace DryIoc
             lock (sync)
             {
                 registrations[(serviceType, serviceKey)] = new Registration(instance);
-            }
-        }
-
-        public bool IsRegistered(Type serviceType, object serviceKey = null)
-        {
-            lock (sync)
-            {
-                return registrations.ContainsKey((serviceType, serviceKey));
             }
         }
 

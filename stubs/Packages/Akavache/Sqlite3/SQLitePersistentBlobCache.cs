@@ -15,7 +15,6 @@ namespace Akavache.Sqlite3
 
         public SQLitePersistentBlobCache(string databaseFile)
         {
-            DatabaseFile = databaseFile;
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(databaseFile)));
             // Without pooling, Dispose really closes the file.
             connection = new SqliteConnection(new SqliteConnectionStringBuilder
@@ -28,8 +27,6 @@ namespace Akavache.Sqlite3
                 "CREATE TABLE IF NOT EXISTS CacheElement (Key TEXT PRIMARY KEY, Value BLOB NOT NULL, " +
                 "CreatedAt INTEGER NOT NULL, Expiration INTEGER NULL)");
         }
-
-        public string DatabaseFile { get; }
 
         public IObservable<Unit> Insert(string key, byte[] data, DateTimeOffset? absoluteExpiration = null)
         {

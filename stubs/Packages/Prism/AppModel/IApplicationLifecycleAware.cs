@@ -1,11 +1,7 @@
-// Stand-in for Prism.Forms (not served here): Prism.AppModel, which the app imports; a view model
-// implementing this would hear the app sleep and resume, which no view model here does.
+// Stand-in for Prism.Forms (not served here): Prism.AppModel, which the app imports.
 namespace Prism.AppModel
 {
     public interface IApplicationLifecycleAware
     {
-        void OnResume();
-
-        void OnSleep();
     }
 }

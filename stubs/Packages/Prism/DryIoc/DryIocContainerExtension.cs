@@ -39,12 +39,6 @@ namespace Prism.DryIoc
             return this;
         }
 
-        public IContainerRegistry RegisterSingleton<T>()
-        {
-            Instance.Register(typeof(T), typeof(T), global::DryIoc.Reuse.Singleton);
-            return this;
-        }
-
         public IContainerRegistry RegisterInstance<T>(T instance)
         {
             Instance.RegisterInstance(typeof(T), instance);
@@ -59,11 +53,6 @@ namespace Prism.DryIoc
         public IContainerRegistry RegisterForNavigation<TView, TViewModel>(string name = null) where TView : Page
         {
             return AddPage(name ?? typeof(TView).Name, typeof(TView), typeof(TViewModel));
-        }
-
-        public bool IsRegistered<T>()
-        {
-            return Instance.IsRegistered(typeof(T));
         }
 
         public T Resolve<T>()

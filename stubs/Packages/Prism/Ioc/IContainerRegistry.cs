@@ -12,8 +12,6 @@ namespace Prism.Ioc
 
         IContainerRegistry RegisterSingleton<TFrom, TTo>() where TTo : TFrom;
 
-        IContainerRegistry RegisterSingleton<T>();
-
         IContainerRegistry RegisterInstance<T>(T instance);
 
         /// <summary>
@@ -23,7 +21,5 @@ namespace Prism.Ioc
         IContainerRegistry RegisterForNavigation<TView>(string name = null) where TView : Page;
 
         IContainerRegistry RegisterForNavigation<TView, TViewModel>(string name = null) where TView : Page;
-
-        bool IsRegistered<T>();
     }
 }

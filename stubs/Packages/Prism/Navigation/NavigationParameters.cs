@@ -30,8 +30,6 @@ namespace Prism.Navigation
             }
         }
 
-        public int Count => entries.Count;
-
         /// <summary>
         /// The first value under the key, or null when there is none.
         /// </summary>
