@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Threading.Tasks;
 using Akavache;
 using BrasaBex.Models;
@@ -105,6 +107,29 @@ namespace BrasaBex.Tests
             Assert.DoesNotContain(Banner, app.Do("online", "wait 4.5"));
             Assert.Contains(Banner, app.Do("offline", "wait 4.5"));
             app.Do("online");
+        }
+
+        [Fact]
+        public void TabsAndButtonsAreTrackedThroughTheNamedAnalyticsProvider()
+        {
+            using var app = AppDriver.StartSignedUp();
+            var events = new StringWriter();
+            var standardError = Console.Error;
+            Console.SetError(events);
+            Environment.SetEnvironmentVariable("BRASABEX_HOST_ANALYTICS", "1");
+            try
+            {
+                app.Do("tab Messages", "tab Menu", "tap Terms and conditions");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("BRASABEX_HOST_ANALYTICS", null);
+                Console.SetError(standardError);
+            }
+
+            Assert.Contains("analytics: UI_SetScreen_Messages ", events.ToString());
+            Assert.Contains("analytics: UI_SetScreen_Menu ", events.ToString());
+            Assert.Contains("analytics: UI_ButtonPress_Link eventCategory=UI eventAction=ButtonPress eventLabel=Link Link=http", events.ToString());
         }
 
         private static ProfileSettings ServerSettings(AppDriver app)

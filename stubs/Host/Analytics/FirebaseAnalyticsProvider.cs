@@ -9,8 +9,6 @@ namespace BrasaBex.Droid.Analytics
 {
     public class FirebaseAnalyticsProvider : IAnalyticsProvider
     {
-        private static readonly bool Enabled = System.Environment.GetEnvironmentVariable("BRASABEX_HOST_ANALYTICS") == "1";
-
         public void TrackScreen(string name, params (string key, object value)[] parameters)
         {
             TrackEvent("UI", "SetScreen", name, parameters);
@@ -30,7 +28,7 @@ namespace BrasaBex.Droid.Analytics
 
         private static void Write(string line)
         {
-            if (Enabled)
+            if (System.Environment.GetEnvironmentVariable("BRASABEX_HOST_ANALYTICS") == "1")
             {
                 Console.Error.WriteLine("analytics: " + line);
             }
