@@ -1,6 +1,6 @@
-// Stands in for the app's API server: the request and reply shapes of its device, content,
-// notification and profile API, as the app's Refit interfaces send and read them (Newtonsoft,
-// PascalCase member names).
+// Stands in for the app's API server: the request parts it reads and the reply shapes of its
+// device, content, notification and profile API, as the app's Refit interfaces send and read them
+// (Newtonsoft, PascalCase member names).
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
@@ -9,13 +9,7 @@ namespace BackEnd
 {
     public class DeviceInfo
     {
-        public string AppBundleId { get; set; }
         public string AppVersion { get; set; }
-        public int AppBuildType { get; set; }
-        public string DeviceName { get; set; }
-        public string DeviceModel { get; set; }
-        public string OsName { get; set; }
-        public string OsVersion { get; set; }
     }
 
     public class UserInfo
@@ -23,34 +17,20 @@ namespace BackEnd
         public string Salutation { get; set; }
         public string FirstName { get; set; }
         public string LastName { get; set; }
-        public string Email { get; set; }
         public string PhoneNumber { get; set; }
-        public string ZipCode { get; set; }
-        public string Bin { get; set; }
         public string RegionCode { get; set; }
-    }
-
-    public class DeviceLocation
-    {
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
     }
 
     public class DeviceSessionRequest
     {
         public DeviceInfo DeviceInfo { get; set; }
-        public double UtcOffsetMinutes { get; set; }
         public UserInfo UserInfo { get; set; }
-        public string Source { get; set; }
-        public DeviceLocation Location { get; set; }
-        public string PnsToken { get; set; }
     }
 
     public class UnreadNotificationsStatus
     {
         public int OffersCount { get; set; }
         public int ChatCount { get; set; }
-        public int Total => OffersCount + ChatCount;
     }
 
     public class SessionInfo
@@ -102,11 +82,6 @@ namespace BackEnd
     public class UnreadNotificationsResponse
     {
         public UnreadNotificationsStatus UnreadNotificationsStatus { get; set; }
-    }
-
-    public class BookingInfoModel
-    {
-        public string BookingInfo { get; set; }
     }
 
     public class ProfileSettings
@@ -164,19 +139,11 @@ namespace BackEnd
         public List<string> Regions { get; set; }
     }
 
-    /// <summary>Data/users.json: what a member starts with, by phone number (E.164).</summary>
+    /// <summary>Data/users.json: what a new member starts with.</summary>
     public class UserSeed
     {
-        public string Phone { get; set; }
         public int ChatUnread { get; set; }
         public ProfileSettings Settings { get; set; }
         public List<string> ViewedNotifications { get; set; }
-        public List<string> DeletedNotifications { get; set; }
-    }
-
-    public class UserSeeds
-    {
-        public UserSeed Defaults { get; set; }
-        public List<UserSeed> Users { get; set; }
     }
 }

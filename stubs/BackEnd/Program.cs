@@ -3,7 +3,7 @@
 // Newtonsoft in PascalCase, as the app reads them; every call but opening a session needs the
 // X-Session-Token header of a live session.
 //   dotnet run --project stubs/BackEnd -- --urls http://127.0.0.1:5080
-// Optional: --MinimumAppVersion=X --LatestAppVersion=Y override Data/server.json, --DataFolder=DIR.
+// Optional: --MinimumAppVersion=X --LatestAppVersion=Y override Data/server.json.
 using System;
 using System.IO;
 using System.Text;
@@ -17,8 +17,7 @@ using Newtonsoft.Json;
 const string TokenHeader = "X-Session-Token";
 
 var builder = WebApplication.CreateBuilder(args);
-var dataFolder = builder.Configuration["DataFolder"] ?? Path.Combine(AppContext.BaseDirectory, "Data");
-var store = new Store(dataFolder, builder.Configuration["MinimumAppVersion"], builder.Configuration["LatestAppVersion"]);
+var store = new Store(Path.Combine(AppContext.BaseDirectory, "Data"), builder.Configuration["MinimumAppVersion"], builder.Configuration["LatestAppVersion"]);
 var app = builder.Build();
 
 app.MapPost("/api/sessions", (HttpContext context) =>
@@ -57,8 +56,7 @@ app.MapDelete("/api/notifications/{notificationId:guid}", (HttpContext context, 
 app.MapPost("/api/chat/viewed", (HttpContext context) =>
     Reply(context, async () =>
     {
-        var member = Member(context);
-        store.ChatViewed(member, (await Body<BookingInfoModel>(context))?.BookingInfo);
+        store.ChatViewed(Member(context));
         return Results.NoContent();
     }));
 

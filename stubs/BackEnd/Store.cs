@@ -30,7 +30,7 @@ namespace BackEnd
         private readonly ServerSettings settings;
         private readonly Dictionary<string, PhoneRule> phoneRules;
         private readonly List<NotificationTemplate> templates;
-        private readonly UserSeeds seeds;
+        private readonly UserSeed seed;
         private readonly JObject content;
         private readonly Dictionary<string, Member> members = new Dictionary<string, Member>();
         private readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
@@ -43,7 +43,7 @@ namespace BackEnd
             phoneRules = Read<List<PhoneRule>>(dataFolder, "regions.json")
                 .ToDictionary(r => r.RegionCode, StringComparer.OrdinalIgnoreCase);
             templates = Read<List<NotificationTemplate>>(dataFolder, "notifications.json");
-            seeds = Read<UserSeeds>(dataFolder, "users.json");
+            seed = Read<UserSeed>(dataFolder, "users.json");
             content = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "content.json")));
         }
 
@@ -69,10 +69,6 @@ namespace BackEnd
                 }
 
                 member.Info = request.UserInfo;
-                member.Location = request.Location;
-                member.UtcOffsetMinutes = request.UtcOffsetMinutes;
-                if (!string.IsNullOrEmpty(request.PnsToken))
-                    member.PnsToken = request.PnsToken;
 
                 var now = DateTimeOffset.UtcNow;
                 // Expired sessions are dropped whenever a new one opens.
@@ -126,13 +122,13 @@ namespace BackEnd
 
         private void CheckAppVersion(string appVersion)
         {
-            if (!TryParseVersion(appVersion, out var version) || version < ParseVersion(settings.MinimumAppVersion))
+            if (!TryParseVersion(appVersion, out var version) || version < Version.Parse(settings.MinimumAppVersion))
                 throw new ApiError(403, $"This version of the app ({appVersion}) is no longer supported. Please update to version {settings.MinimumAppVersion} or later.");
         }
 
         private string UpdateWarning(string appVersion)
         {
-            var latest = ParseVersion(settings.LatestAppVersion);
+            var latest = Version.Parse(settings.LatestAppVersion);
             return TryParseVersion(appVersion, out var version) && version < latest
                 ? $"Version {settings.LatestAppVersion} of the app is available. You have version {appVersion}."
                 : null;
@@ -143,8 +139,6 @@ namespace BackEnd
             version = null;
             return !string.IsNullOrWhiteSpace(text) && Version.TryParse(text.Trim(), out version);
         }
-
-        private static Version ParseVersion(string text) => Version.Parse(text);
 
         /// <summary>
         /// Turns the number the member typed into E.164 form ("+34612345678"), which keys the
@@ -183,31 +177,25 @@ namespace BackEnd
 
         private Member NewMember(string key, string regionCode)
         {
-            var seed = seeds.Users?.FirstOrDefault(u => u.Phone == key) ?? seeds.Defaults;
-            var settingsSeed = seed.Settings ?? seeds.Defaults.Settings;
             var member = new Member
             {
-                Key = key,
                 ChatUnread = seed.ChatUnread,
                 Settings = new ProfileSettings
                 {
-                    ChatNotificationsEnabled = settingsSeed.ChatNotificationsEnabled,
-                    OfferNotificationsEnabled = settingsSeed.OfferNotificationsEnabled
+                    ChatNotificationsEnabled = seed.Settings.ChatNotificationsEnabled,
+                    OfferNotificationsEnabled = seed.Settings.OfferNotificationsEnabled
                 }
             };
 
             foreach (var template in templates.Where(t => t.Regions == null || t.Regions.Count == 0
                 || t.Regions.Contains(regionCode, StringComparer.OrdinalIgnoreCase)))
             {
-                if (seed.DeletedNotifications?.Contains(template.Key) == true)
-                    continue;
-
                 member.Notifications.Add(new MemberNotification
                 {
                     // Stable per member and notification, so ids survive a server restart.
                     Id = StableGuid(key + "/" + template.Key),
                     Template = template,
-                    Viewed = seed.ViewedNotifications?.Contains(template.Key) == true
+                    Viewed = seed.ViewedNotifications.Contains(template.Key)
                 });
             }
 
@@ -217,35 +205,19 @@ namespace BackEnd
         // *** Content ***
 
         /// <summary>
-        /// The content tree without expired entries, items of removed categories or categories
-        /// whose parent was removed.
+        /// The content tree without expired entries.
         /// </summary>
         public JObject Content()
         {
             var now = DateTime.UtcNow;
-            bool Live(JToken entry) => entry["ExpirationDateUtc"] == null || entry["ExpirationDateUtc"].Type == JTokenType.Null
+            bool Live(JToken entry) => entry["ExpirationDateUtc"].Type == JTokenType.Null
                 || entry["ExpirationDateUtc"].Value<DateTime>() > now;
-
-            var categories = content["Categories"].Where(Live).ToList();
-            var removed = true;
-            while (removed)
-            {
-                var ids = categories.Select(c => c.Value<int>("Id")).ToHashSet();
-                var orphans = categories.Where(c => c.Value<int>("ParentId") != -1 && !ids.Contains(c.Value<int>("ParentId"))).ToList();
-                removed = orphans.Count > 0;
-                categories = categories.Except(orphans).ToList();
-            }
-
-            var categoryIds = categories.Select(c => c.Value<int>("Id")).ToHashSet();
-            var items = content["Items"].Where(Live).Where(i => categoryIds.Contains(i.Value<int>("ParentId")) ||
-                categories.Any(c => c.Value<int>("SelectChildWithParentId") == i.Value<int>("ParentId")));
-            var menu = content["Menu"].Where(Live);
 
             return new JObject
             {
-                ["Categories"] = new JArray(categories.Select(c => c.DeepClone())),
-                ["Items"] = new JArray(items.Select(i => i.DeepClone())),
-                ["Menu"] = new JArray(menu.Select(m => m.DeepClone()))
+                ["Categories"] = new JArray(content["Categories"].Where(Live).Select(c => c.DeepClone())),
+                ["Items"] = new JArray(content["Items"].Where(Live).Select(i => i.DeepClone())),
+                ["Menu"] = new JArray(content["Menu"].Where(Live).Select(m => m.DeepClone()))
             };
         }
 
@@ -314,13 +286,11 @@ namespace BackEnd
             }
         }
 
-        public void ChatViewed(Member member, string bookingInfo)
+        public void ChatViewed(Member member)
         {
             lock (gate)
             {
                 member.ChatUnread = 0;
-                if (!string.IsNullOrEmpty(bookingInfo))
-                    member.BookingInfos.Add(bookingInfo);
             }
         }
 
@@ -395,15 +365,10 @@ namespace BackEnd
 
     public class Member
     {
-        public string Key { get; set; }
         public UserInfo Info { get; set; }
-        public DeviceLocation Location { get; set; }
-        public double UtcOffsetMinutes { get; set; }
-        public string PnsToken { get; set; }
         public int ChatUnread { get; set; }
         public ProfileSettings Settings { get; set; }
         public List<MemberNotification> Notifications { get; } = new List<MemberNotification>();
-        public List<string> BookingInfos { get; } = new List<string>();
     }
 
     public class MemberNotification

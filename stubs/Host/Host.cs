@@ -20,6 +20,11 @@ namespace BrasaBex.Droid
         /// </summary>
         public static readonly Size ScreenSize = new Size(392, 850);
 
+        // How long the UI thread must stay without work before the screen counts as settled, and
+        // the longest a command waits for the app to settle.
+        private static readonly TimeSpan QuietTime = TimeSpan.FromMilliseconds(200);
+        private static readonly TimeSpan MaxWait = TimeSpan.FromSeconds(20);
+
         private readonly List<string> messages = new List<string>();
         private UiThread ui;
         private Dialogs dialogs;
@@ -42,16 +47,6 @@ namespace BrasaBex.Droid
         public bool IsRunning { get; private set; }
 
         /// <summary>
-        /// How long the UI thread must stay without work before the screen counts as settled.
-        /// </summary>
-        public TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(200);
-
-        /// <summary>
-        /// The longest a command waits for the app to settle.
-        /// </summary>
-        public TimeSpan MaxWait { get; set; } = TimeSpan.FromSeconds(20);
-
-        /// <summary>
         /// Exceptions nothing in the app caught (on Android these would stop it).
         /// </summary>
         public List<Exception> Errors { get; } = new List<Exception>();
@@ -63,11 +58,6 @@ namespace BrasaBex.Droid
         /// </summary>
         public string Start()
         {
-            if (IsRunning)
-            {
-                throw new InvalidOperationException("The host is already running.");
-            }
-
             Directory.CreateDirectory(DataFolder);
             HttpActivity.Start();
             ui = new UiThread();

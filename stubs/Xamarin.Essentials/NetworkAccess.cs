@@ -1,13 +1,10 @@
 // Stands in for Xamarin.Essentials' NetworkAccess (the Xamarin.Essentials package), with the
-// package's values.
+// package's values of the two states the host sets.
 namespace Xamarin.Essentials
 {
     public enum NetworkAccess
     {
-        Unknown = 0,
         None = 1,
-        Local = 2,
-        ConstrainedInternet = 3,
         Internet = 4,
     }
 }

@@ -69,34 +69,9 @@ namespace BrasaBex.Droid.Platform
         }
 
         /// <summary>
-        /// Android's default text sizes in sp (Forms' Android platform uses the same ones).
+        /// Android's text size in sp for Default and Small, the only named sizes the app's views use.
         /// </summary>
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
-        {
-            switch (size)
-            {
-                case NamedSize.Micro:
-                    return 10;
-                case NamedSize.Small:
-                    return 14;
-                case NamedSize.Medium:
-                    return 17;
-                case NamedSize.Large:
-                    return 22;
-                case NamedSize.Body:
-                    return 16;
-                case NamedSize.Caption:
-                    return 12;
-                case NamedSize.Header:
-                    return 96;
-                case NamedSize.Title:
-                    return 24;
-                case NamedSize.Subtitle:
-                    return 16;
-                default:
-                    return 14;
-            }
-        }
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
 
         public Color GetNamedColor(string name) => Color.Default;
 
@@ -206,7 +181,7 @@ namespace BrasaBex.Droid.Platform
         {
             lock (gate)
             {
-                if (FilePath == null || !File.Exists(FilePath))
+                if (!File.Exists(FilePath))
                 {
                     return Task.FromResult<IDictionary<string, object>>(null);
                 }
@@ -231,11 +206,6 @@ namespace BrasaBex.Droid.Platform
         {
             lock (gate)
             {
-                if (FilePath == null)
-                {
-                    return Task.CompletedTask;
-                }
-
                 var temporary = FilePath + ".tmp";
                 using (var stream = File.Create(temporary))
                 {

@@ -86,8 +86,6 @@ namespace BrasaBex.Droid.Platform
         /// The pages on screen, outermost first: the top modal page (or MainPage), then the current
         /// page of each container in it.
         /// </summary>
-        public IReadOnlyList<Page> Pages { get; private set; } = Array.Empty<Page>();
-
         public static IReadOnlyList<Page> VisiblePages(Application application)
         {
             var pages = new List<Page>();
@@ -111,8 +109,8 @@ namespace BrasaBex.Droid.Platform
         public static Screen Read(Application application, Dialogs dialogs)
         {
             var screen = new Screen();
-            screen.Pages = VisiblePages(application);
-            foreach (var page in screen.Pages)
+            var pages = VisiblePages(application);
+            foreach (var page in pages)
             {
                 if (page is TabbedPage tabbed)
                 {
@@ -120,7 +118,7 @@ namespace BrasaBex.Droid.Platform
                 }
             }
 
-            var leaf = screen.Pages.LastOrDefault();
+            var leaf = pages.LastOrDefault();
             if (leaf != null)
             {
                 screen.AddPage(leaf);
@@ -235,10 +233,7 @@ namespace BrasaBex.Droid.Platform
                     Add(ItemKind.Button, file, "button: (image " + file + ")" + Disabled(imageButton), depth, imageButton);
                     return;
                 case Entry entry:
-                    Add(ItemKind.Entry, entry.Placeholder, "entry: " + FieldName(entry.Placeholder) + " = \"" + Masked(entry) + "\"" + ReadOnly(entry), depth, entry);
-                    return;
-                case Editor editor:
-                    Add(ItemKind.Entry, editor.Placeholder, "entry: " + FieldName(editor.Placeholder) + " = \"" + editor.Text + "\"" + ReadOnly(editor), depth, editor);
+                    Add(ItemKind.Entry, entry.Placeholder, "entry: " + FieldName(entry.Placeholder) + " = \"" + entry.Text + "\"" + ReadOnly(entry), depth, entry);
                     return;
                 case Picker picker:
                     var selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : null;
@@ -247,9 +242,6 @@ namespace BrasaBex.Droid.Platform
                     return;
                 case Switch toggle:
                     Add(ItemKind.Switch, null, "switch: " + (toggle.IsToggled ? "on" : "off") + Disabled(toggle), depth, toggle);
-                    return;
-                case CheckBox checkBox:
-                    Add(ItemKind.Switch, null, "checkbox: " + (checkBox.IsChecked ? "on" : "off") + Disabled(checkBox), depth, checkBox);
                     return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
@@ -271,7 +263,7 @@ namespace BrasaBex.Droid.Platform
                     return;
             }
 
-            var html = GetProperty<string>(element, "HtmlText") ?? GetProperty<string>(element, "HtmlSource");
+            var html = GetProperty<string>(element, "HtmlText");
             if (html != null)
             {
                 AddHtml(html, depth, element);
@@ -471,30 +463,9 @@ namespace BrasaBex.Droid.Platform
 
         private void WalkCell(Cell cell, int depth)
         {
-            switch (cell)
+            if (cell is ViewCell viewCell && viewCell.View != null)
             {
-                case ViewCell viewCell when viewCell.View != null:
-                    Walk(viewCell.View, depth);
-                    break;
-                case SwitchCell switchCell:
-                    Add(ItemKind.Label, switchCell.Text, "label: " + switchCell.Text, depth, switchCell);
-                    Add(ItemKind.Switch, null, "switch: " + (switchCell.On ? "on" : "off"), depth, switchCell);
-                    break;
-                case EntryCell entryCell:
-                    Add(ItemKind.Entry, entryCell.Label, "entry: " + FieldName(entryCell.Label) + " = \"" + entryCell.Text + "\"", depth, entryCell);
-                    break;
-                case TextCell textCell:
-                    if (!string.IsNullOrWhiteSpace(textCell.Text))
-                    {
-                        Add(ItemKind.Label, textCell.Text, "label: " + Normalize(textCell.Text), depth, textCell);
-                    }
-
-                    if (!string.IsNullOrWhiteSpace(textCell.Detail))
-                    {
-                        Add(ItemKind.Label, textCell.Detail, "label: " + Normalize(textCell.Detail), depth, textCell);
-                    }
-
-                    break;
+                Walk(viewCell.View, depth);
             }
         }
 
@@ -528,8 +499,6 @@ namespace BrasaBex.Droid.Platform
         }
 
         private static string FieldName(string name) => string.IsNullOrWhiteSpace(name) ? "(unnamed)" : "<" + Normalize(name) + ">";
-
-        private static string Masked(Entry entry) => entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text;
 
         private static string Disabled(VisualElement element) => element.IsEnabled ? string.Empty : " (disabled)";
 

@@ -180,33 +180,22 @@ namespace BrasaBex.Droid.Platform
                 return "no entry named as in \"" + arguments + "\"";
             }
 
-            if (target.Element is InputView input)
+            var input = (Entry)target.Element;
+            if (input.IsReadOnly || !input.IsEnabled)
             {
-                if (input.IsReadOnly || !input.IsEnabled)
-                {
-                    return "the entry is read-only";
-                }
-
-                if (input.MaxLength >= 0 && value.Length > input.MaxLength)
-                {
-                    value = value.Substring(0, input.MaxLength);
-                }
-
-                SetFocus(input, true);
-                ((IElementController)input).SetValueFromRenderer(InputView.TextProperty, value);
-                (input as Entry)?.SendCompleted();
-                SetFocus(input, false);
-                return null;
+                return "the entry is read-only";
             }
 
-            if (target.Element is EntryCell entryCell)
+            if (input.MaxLength >= 0 && value.Length > input.MaxLength)
             {
-                entryCell.Text = value;
-                entryCell.SendCompleted();
-                return null;
+                value = value.Substring(0, input.MaxLength);
             }
 
-            return "no entry named as in \"" + arguments + "\"";
+            SetFocus(input, true);
+            ((IElementController)input).SetValueFromRenderer(InputView.TextProperty, value);
+            input.SendCompleted();
+            SetFocus(input, false);
+            return null;
         }
 
         public string Pick(string arguments)
@@ -264,22 +253,14 @@ namespace BrasaBex.Droid.Platform
 
                     ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled);
                     return null;
-                case CheckBox checkBox:
-                    ((IElementController)checkBox).SetValueFromRenderer(CheckBox.IsCheckedProperty, !checkBox.IsChecked);
-                    return null;
-                case SwitchCell switchCell:
-                    switchCell.On = !switchCell.On;
-                    return null;
-                case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
+                default:
+                    // A radio button: its tap flips it.
+                    var view = (View)target.Element;
                     foreach (var recognizer in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                     {
                         recognizer.SendTapped(view);
                     }
 
-                    return null;
-                default:
-                    var state = target.Element.GetType().GetProperty("State");
-                    state.SetValue(target.Element, !(bool)state.GetValue(target.Element));
                     return null;
             }
         }
@@ -300,13 +281,7 @@ namespace BrasaBex.Droid.Platform
                 return "no tabs on screen";
             }
 
-            var tabs = tabbed.Children.ToList();
-            var tab = Find(tabs, title, Screen.TabTitle) ?? Find(tabs, title, TabAlias);
-            if (tab == null && int.TryParse(title, out var number) && number >= 1 && number <= tabs.Count)
-            {
-                tab = tabs[number - 1];
-            }
-
+            var tab = Find(tabbed.Children.ToList(), title, Screen.TabTitle);
             if (tab == null)
             {
                 return "no tab \"" + title + "\"";
@@ -352,8 +327,7 @@ namespace BrasaBex.Droid.Platform
             }
 
             var links = Read().Items.Where(i => i.Kind == ItemKind.Link).ToList();
-            var link = links.FirstOrDefault(l => string.Equals(l.Url, url.Trim(), StringComparison.OrdinalIgnoreCase))
-                ?? Find(links, url, l => l.Text);
+            var link = links.FirstOrDefault(l => string.Equals(l.Url, url.Trim(), StringComparison.OrdinalIgnoreCase));
             if (link == null)
             {
                 return "no link \"" + url + "\" on screen";
@@ -397,16 +371,6 @@ namespace BrasaBex.Droid.Platform
             }
 
             return dialogs.Answer(button) ? null : "the dialog has no button \"" + button + "\"";
-        }
-
-        /// <summary>
-        /// Other names a tab goes by: its icon's file and its root page's type.
-        /// </summary>
-        private static string TabAlias(Page tab)
-        {
-            var root = (tab as NavigationPage)?.RootPage ?? tab;
-            var icon = (root.IconImageSource as FileImageSource)?.File ?? (tab.IconImageSource as FileImageSource)?.File;
-            return icon + " " + root.GetType().Name;
         }
 
         private string TapRow(ListView list, Cell cell, int group, int index)

@@ -24,7 +24,7 @@ namespace DryIoc
 
         void Register(Type serviceType, Type implementationType, Reuse reuse = Reuse.Transient, object serviceKey = null);
 
-        void RegisterInstance(Type serviceType, object instance, object serviceKey = null);
+        void RegisterInstance(Type serviceType, object instance);
 
         TService Resolve<TService>(object serviceKey = null);
 
@@ -66,22 +66,17 @@ namespace DryIoc
 
         public void Register(Type serviceType, Type implementationType, Reuse reuse = Reuse.Transient, object serviceKey = null)
         {
-            if (!serviceType.IsAssignableFrom(implementationType) || implementationType.IsAbstract)
-            {
-                throw new ContainerException($"{implementationType} is not a concrete implementation of {serviceType}.");
-            }
-
             lock (sync)
             {
                 registrations[(serviceType, serviceKey)] = new Registration(implementationType, reuse);
             }
         }
 
-        public void RegisterInstance(Type serviceType, object instance, object serviceKey = null)
+        public void RegisterInstance(Type serviceType, object instance)
         {
             lock (sync)
             {
-                registrations[(serviceType, serviceKey)] = new Registration(instance);
+                registrations[(serviceType, null)] = new Registration(instance);
             }
         }
 

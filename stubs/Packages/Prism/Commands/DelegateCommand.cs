@@ -3,7 +3,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
-using System.Reflection;
 using System.Windows.Input;
 
 namespace Prism.Commands
@@ -37,30 +36,16 @@ namespace Prism.Commands
         }
 
         /// <summary>
-        /// Raises CanExecuteChanged whenever the named property (e.g. <c>() => IsValid</c>) changes on
-        /// its owner, which must implement INotifyPropertyChanged.
+        /// Raises CanExecuteChanged whenever the view model's property named by
+        /// <c>() => IsValid</c> changes.
         /// </summary>
         public DelegateCommand ObservesProperty<T>(Expression<Func<T>> propertyExpression)
         {
-            if (!(propertyExpression?.Body is MemberExpression member) || !(member.Member is PropertyInfo property))
+            var member = (MemberExpression)propertyExpression.Body;
+            var owner = (INotifyPropertyChanged)((ConstantExpression)member.Expression).Value;
+            owner.PropertyChanged += (sender, e) =>
             {
-                throw new ArgumentException("The expression must name a property, e.g. () => IsValid.", nameof(propertyExpression));
-            }
-
-            var owner = member.Expression is ConstantExpression constant
-                ? constant.Value
-                : member.Expression == null
-                    ? null
-                    : Expression.Lambda<Func<object>>(Expression.Convert(member.Expression, typeof(object))).Compile()();
-
-            if (!(owner is INotifyPropertyChanged notifier))
-            {
-                throw new ArgumentException($"The owner of {property.Name} does not implement INotifyPropertyChanged.", nameof(propertyExpression));
-            }
-
-            notifier.PropertyChanged += (sender, e) =>
-            {
-                if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == property.Name)
+                if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == member.Member.Name)
                 {
                     CanExecuteChanged?.Invoke(this, EventArgs.Empty);
                 }

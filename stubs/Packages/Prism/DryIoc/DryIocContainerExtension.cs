@@ -45,14 +45,14 @@ namespace Prism.DryIoc
             return this;
         }
 
-        public IContainerRegistry RegisterForNavigation<TView>(string name = null) where TView : Page
+        public IContainerRegistry RegisterForNavigation<TView>() where TView : Page
         {
-            return AddPage(name ?? typeof(TView).Name, typeof(TView), null);
+            return AddPage(typeof(TView).Name, typeof(TView), null);
         }
 
-        public IContainerRegistry RegisterForNavigation<TView, TViewModel>(string name = null) where TView : Page
+        public IContainerRegistry RegisterForNavigation<TView, TViewModel>(string name) where TView : Page
         {
-            return AddPage(name ?? typeof(TView).Name, typeof(TView), typeof(TViewModel));
+            return AddPage(name, typeof(TView), typeof(TViewModel));
         }
 
         public T Resolve<T>()

@@ -16,11 +16,6 @@ namespace Prism.Events
 
         public void Subscribe(Action action)
         {
-            if (action == null)
-            {
-                throw new ArgumentNullException(nameof(action));
-            }
-
             lock (subscribers)
             {
                 subscribers.Add(action);
@@ -48,11 +43,6 @@ namespace Prism.Events
 
         public void Subscribe(Action<TPayload> action)
         {
-            if (action == null)
-            {
-                throw new ArgumentNullException(nameof(action));
-            }
-
             lock (subscribers)
             {
                 subscribers.Add(action);

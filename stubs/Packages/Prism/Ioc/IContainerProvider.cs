@@ -1,14 +1,10 @@
 // Stand-in for Prism.Forms (not served here): resolution from the app's container. An unregistered
 // concrete class is built through its constructor; an unregistered interface throws.
-using System;
-
 namespace Prism.Ioc
 {
     public interface IContainerProvider
     {
         T Resolve<T>();
-
-        object Resolve(Type type);
 
         T Resolve<T>(string name);
     }

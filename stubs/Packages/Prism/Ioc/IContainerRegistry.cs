@@ -15,11 +15,11 @@ namespace Prism.Ioc
         IContainerRegistry RegisterInstance<T>(T instance);
 
         /// <summary>
-        /// Makes the page reachable by <paramref name="name"/> (default: the type's name); its view
-        /// model is found by convention, Views.XPage -> ViewModels.XViewModel in the view's assembly.
+        /// Makes the page reachable by its type's name; its view model is found by convention,
+        /// Views.XPage -> ViewModels.XViewModel in the view's assembly.
         /// </summary>
-        IContainerRegistry RegisterForNavigation<TView>(string name = null) where TView : Page;
+        IContainerRegistry RegisterForNavigation<TView>() where TView : Page;
 
-        IContainerRegistry RegisterForNavigation<TView, TViewModel>(string name = null) where TView : Page;
+        IContainerRegistry RegisterForNavigation<TView, TViewModel>(string name) where TView : Page;
     }
 }

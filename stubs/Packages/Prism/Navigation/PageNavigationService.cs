@@ -48,20 +48,15 @@ namespace Prism.Navigation
             try
             {
                 serviceNavigations++;
-                var absolute = name.StartsWith(AbsolutePrefix, StringComparison.OrdinalIgnoreCase) || name.StartsWith("/");
-                var path = absolute ? name.Substring(name.StartsWith("/") ? 1 : AbsolutePrefix.Length) : name;
+                var absolute = name.StartsWith(AbsolutePrefix, StringComparison.OrdinalIgnoreCase);
+                var path = absolute ? name.Substring(AbsolutePrefix.Length) : name;
                 var segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries).ToList();
                 var pops = absolute ? 0 : segments.TakeWhile(s => s == PopSegment).Count();
                 segments.RemoveRange(0, pops);
 
                 if (segments.Count == 0)
                 {
-                    if (pops == 0)
-                    {
-                        throw new ArgumentException($"\"{name}\" names no page.", nameof(name));
-                    }
-
-                    return await GoBackTimesAsync(pops, parameters, useModalNavigation, animated);
+                    throw new ArgumentException($"\"{name}\" names no page.", nameof(name));
                 }
 
                 var created = new List<(Page Page, NavigationParameters Parameters)>();
@@ -110,9 +105,9 @@ namespace Prism.Navigation
 
                 return new NavigationResult(true);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return new NavigationResult(false, ex);
+                return new NavigationResult(false);
             }
             finally
             {
@@ -162,9 +157,9 @@ namespace Prism.Navigation
                 Returned(Chain(left), new[] { left }, returnedTo, parameters);
                 return new NavigationResult(true);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return new NavigationResult(false, ex);
+                return new NavigationResult(false);
             }
             finally
             {
@@ -193,9 +188,9 @@ namespace Prism.Navigation
                 Returned(left, popped, navigationPage.RootPage, new NavigationParameters());
                 return new NavigationResult(true);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return new NavigationResult(false, ex);
+                return new NavigationResult(false);
             }
             finally
             {
@@ -297,17 +292,6 @@ namespace Prism.Navigation
             {
                 (viewModel as INavigationAware)?.OnNavigatedTo(parameters);
             }
-        }
-
-        private async Task<INavigationResult> GoBackTimesAsync(int times, NavigationParameters parameters, bool? useModalNavigation, bool animated)
-        {
-            INavigationResult result = new NavigationResult(true);
-            for (var i = 0; i < times && result.Success; i++)
-            {
-                result = await GoBackAsync(parameters, useModalNavigation, animated);
-            }
-
-            return result;
         }
 
         /// <summary>
