@@ -100,12 +100,13 @@ namespace BrasaBex.Tests
         }
 
         /// <summary>
-        /// A new user signs up from the Welcome page and lands on the tabs.
+        /// A new user signs up from the Welcome page and lands on the tabs; a phone number of its
+        /// own makes it a member of its own on the server, so tests don't touch each other's state.
         /// </summary>
         public static AppDriver StartSignedUp(BackEndServer server = null, string email = "ana@example.com")
         {
             var app = Start(server);
-            app.SignUp(email);
+            app.SignUp(email, "6" + Random.Shared.Next(10000000, 99999999));
             Assert.Contains("tabs: [Hello, Ana]", app.Screen);
             return app;
         }

@@ -9,16 +9,6 @@ namespace BrasaBex.Tests
 {
     public class MessagesTests
     {
-        // Each test signs up its own member (a phone number of its own), so the server's
-        // notifications of one test are not touched by another.
-        private static AppDriver StartMember()
-        {
-            var app = AppDriver.Start();
-            app.SignUp("ana@example.com", "6" + Random.Shared.Next(10000000, 99999999));
-            Assert.Contains("tabs: [Hello, Ana]", app.Screen);
-            return app;
-        }
-
         private static int Rows(string screen) => screen.Split('\n').Count(l => l.StartsWith("row: "));
 
         private static int ServerUnreadOffers(AppDriver app)
@@ -29,7 +19,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void MessagesListsTheServerNotificationsWithUnreadTitleBadgeAndNextPage()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
 
             var screen = app.Do("tab Messages");
 
@@ -46,7 +36,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void ViewingANotificationShowsItsBodyAndMarksItRead()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
             app.Do("tab Messages");
 
             var detail = app.Do("tap Wine pairing evening");
@@ -65,7 +55,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void DetailLinksRouteToChatMenuContentAndCategory()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
             app.Do("tab Messages", "tap Welcome, Ana");
 
             var screen = app.Do("link galmelor://chat");
@@ -91,7 +81,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void DetailThatCannotLoadShowsTheErrorAlertAndCloses()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
             app.Do("tab Messages", "offline");
 
             var screen = app.Do("tap Travel season is here");
@@ -108,7 +98,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void NotificationsArePagedByTwentyWithAContinuation()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
             var notifications = app.Resolve<INotificationService>();
 
             var first = notifications.FetchNotifications().LastAsync().Wait();
@@ -128,7 +118,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void ClearingASwipedNotificationDeletesItOnTheServer()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
             app.Do("tab Messages");
 
             var swiped = app.Do("swipe Front-row seats");
@@ -146,7 +136,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void ClearFailingShowsTheAlertAndKeepsTheRow()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
             app.Do("tab Messages", "offline", "swipe Front-row seats");
 
             var screen = app.Do("tap Clear");
@@ -162,7 +152,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void OpenChatShowsTheConversationAndClearsTheChatCount()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
             app.Do("tab Messages");
 
             var screen = app.Do("tap 1 new message");
@@ -179,7 +169,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void ChatClosedAsksForARatingOnlyWhenTheMemberQualifies()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
             app.Do("tab Messages");
 
             var screen = app.Do("tap 1 new message", "chatclosed");

@@ -12,14 +12,6 @@ namespace BrasaBex.Tests
 {
     public class PushTests
     {
-        private static AppDriver StartMember()
-        {
-            var app = AppDriver.Start();
-            app.SignUp("ana@example.com", "6" + Random.Shared.Next(10000000, 99999999));
-            Assert.Contains("tabs: [Hello, Ana]", app.Screen);
-            return app;
-        }
-
         // Job 14: a refreshed token is stored and sent with a new session at once, only when it
         // changed, and the session opened at the next start carries it too.
         [Fact]
@@ -27,7 +19,7 @@ namespace BrasaBex.Tests
         {
             string dataFolder;
             using (var sessions = new SessionRequests())
-            using (var app = StartMember())
+            using (var app = AppDriver.StartSignedUp())
             {
                 dataFolder = app.Host.DataFolder;
                 sessions.Clear();
@@ -56,7 +48,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void TappedNotificationOpensItsDetailAndMarksItRead()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
             var notifications = app.Resolve<INotificationService>();
             var lounge = notifications.FetchNotifications().LastAsync().Wait()
                 .Notifications.Single(n => n.Title == "Lounge access for two");
@@ -73,7 +65,7 @@ namespace BrasaBex.Tests
         [Fact]
         public void TappedNotificationRoutesToTheMessagesTabTheChatOrAPage()
         {
-            using var app = StartMember();
+            using var app = AppDriver.StartSignedUp();
 
             var screen = app.Do("push 1 galmelor://messages");
             Assert.Contains("[Messages", screen);
