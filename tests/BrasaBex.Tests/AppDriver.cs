@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using BrasaBex.Droid;
+using BrasaBex.Droid.Platform;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -106,9 +108,36 @@ namespace BrasaBex.Tests
         public static AppDriver StartSignedUp(BackEndServer server = null, string email = "ana@example.com")
         {
             var app = Start(server);
+            // A device whose user has turned the app's notifications on: no soft ask.
+            DeviceState.Update(state => state.NotificationsEnabled = true);
             app.SignUp(email, "6" + Random.Shared.Next(10000000, 99999999));
             Assert.Contains("tabs: [Hello, Ana]", app.Screen);
             return app;
+        }
+
+        /// <summary>
+        /// Starts the host as its own process, as a device starts the app anew, on the given
+        /// data; feeds it the commands and returns what it printed.
+        /// </summary>
+        public static string RunHostProcess(BackEndServer server, string dataFolder, params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", typeof(Host).Assembly.Location)
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            start.Environment["BRASABEX_API_URL"] = server.Url;
+            start.Environment["BRASABEX_HOST_DATA"] = dataFolder;
+            using var host = Process.Start(start);
+            foreach (var command in commands)
+            {
+                host.StandardInput.WriteLine(command);
+            }
+
+            host.StandardInput.Close();
+            var screens = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return screens;
         }
 
         public string Do(params string[] commands)

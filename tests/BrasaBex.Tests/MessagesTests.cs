@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reactive.Linq;
-using BrasaBex.Droid.Platform;
 using BrasaBex.Services;
 using Xunit;
 
@@ -162,10 +161,8 @@ namespace BrasaBex.Tests
             Assert.Equal(0, app.Resolve<INotificationService>().FetchUnreadNotificationsStatus().LastAsync().Wait().ChatCount);
         }
 
-        // Job 8: back from the chat. On Android the notification permission reads Granted or
-        // Undetermined, never NotDetermined/Provisional, so the code takes the rate branch: the
-        // prompt shows once the member has used the app 7 days and 3 times, then not again for
-        // 120 days; the notification soft ask is not reached.
+        // Job 8: back from the chat with notifications on: the rate prompt shows once the member
+        // has used the app 7 days and 3 times, then not again for 120 days.
         [Fact]
         public void ChatClosedAsksForARatingOnlyWhenTheMemberQualifies()
         {
@@ -175,7 +172,6 @@ namespace BrasaBex.Tests
             var screen = app.Do("tap 1 new message", "chatclosed");
             Assert.DoesNotContain("Rate this app", screen);
 
-            DeviceState.Update(state => state.NotificationsEnabled = false);
             var profiles = app.Resolve<IUserProfileService>();
             var profile = profiles.GetUserDetails().Result;
             profile.SignUpDate = DateTime.UtcNow.AddDays(-8);

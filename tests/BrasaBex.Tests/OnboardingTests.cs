@@ -1,15 +1,10 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Reactive.Linq;
-using System.Reflection;
 using Akavache;
 using BrasaBex.Droid.Platform;
 using BrasaBex.Models;
 using BrasaBex.Repository.Models;
 using BrasaBex.Services;
-using BrasaBex.ViewModels;
-using Prism.Navigation;
-using Xamarin.Forms;
 using Xunit;
 
 namespace BrasaBex.Tests
@@ -26,6 +21,7 @@ namespace BrasaBex.Tests
         public void SignUpSavesTheProfileOpensASessionAndGoesToTheTabs()
         {
             using var app = AppDriver.Start();
+            DeviceState.Update(state => state.NotificationsEnabled = true);
 
             Assert.Contains("button: Continue (disabled)", FillIn(app, "612345678"));
             Assert.DoesNotContain("Continue (disabled)", app.Do("toggle I agree"));
@@ -86,8 +82,9 @@ namespace BrasaBex.Tests
         public void APhoneNumberTheServerRefusesKeepsTheUserOnSignUpWithTheProfileSavedButNoSession()
         {
             using var app = AppDriver.Start();
+            DeviceState.Update(state => state.NotificationsEnabled = true);
 
-            // The refusal is only logged: no message, and Continue stays off until a field changes.
+            // With notifications on, sign-up opens the session; the refusal is only logged: no message, and Continue stays off until a field changes.
             var screen = app.SignUp(phone: "12345");
             Assert.Contains("title: Get started", screen);
             Assert.Contains("button: Continue (disabled)", screen);
@@ -102,65 +99,61 @@ namespace BrasaBex.Tests
         }
 
         [Fact]
-        public void SoftAsksAllowNotificationsThenLocationAndGoOnToTheTabs()
+        public void SignUpOnANewDeviceAsksForNotificationsThenLocationAndGoesOnToTheTabs()
         {
-            using var app = AppDriver.StartSignedUp();
-            NavigateFromRoot(app, "NotificationPermissionSoftAskPage");
-            var ask = app.Screen;
+            using var app = AppDriver.Start();
+            var ask = app.SignUp();
             Assert.Contains("label: Stay in the loop", ask);
             Assert.Contains("label: Turn on notifications", ask);
 
-            var location = app.Do("tap Allow notifications");
-            Assert.Contains("label: Share your location", location);
-            Assert.Contains(LocationPrompt, TapButton(app, "Share location"));
-
+            Assert.Contains("Show notifications from BrasaBex?", app.Do("tap Allow notifications"));
+            Assert.Contains("label: Share your location", app.Do("answer On"));
+            Assert.Contains(LocationPrompt, app.Do("tap Share location"));
             Assert.Contains(TabsLine, app.Do("answer Allow"));
-            Assert.Equal(PermissionStatus.Granted, app.Resolve<IPermissionService>().GetLocationPermissionStatus());
+
+            var permissions = app.Resolve<IPermissionService>();
+            Assert.Equal(PermissionStatus.Granted, permissions.GetLocationPermissionStatus());
+            Assert.Equal(PermissionStatus.Granted, app.Host.OnUiThread(() => permissions.GetNotificationPermissionStatus()).Result);
         }
 
         [Fact]
         public void RefusedSoftAsksAskNothingAndLocationIsSkippedOnceGranted()
         {
-            using var app = AppDriver.StartSignedUp();
-            var permissions = app.Resolve<IPermissionService>();
+            using (var app = AppDriver.Start())
+            {
+                app.SignUp();
+                Assert.Contains("label: Share your location", app.Do("tap Not now"));
+                var tabs = app.Do("tap No, thanks");
+                Assert.Contains(TabsLine, tabs);
+                Assert.DoesNotContain(LocationPrompt, tabs);
 
-            NavigateFromRoot(app, "NotificationPermissionSoftAskPage");
-            Assert.Contains("label: Share your location", app.Do("tap Not now"));
-            var tabs = app.Do("tap No, thanks");
-            Assert.Contains(TabsLine, tabs);
-            Assert.DoesNotContain(LocationPrompt, tabs);
-            Assert.Equal(PermissionStatus.Denied, permissions.GetLocationPermissionStatus());
-
-            NavigateFromRoot(app, "LocationPermissionSoftAskPage");
-            TapButton(app, "Share location");
-            Assert.Contains(TabsLine, app.Do("answer Deny"));
-            Assert.Equal(PermissionStatus.Denied, permissions.GetLocationPermissionStatus());
+                var permissions = app.Resolve<IPermissionService>();
+                Assert.Equal(PermissionStatus.Denied, permissions.GetLocationPermissionStatus());
+                Assert.Equal(PermissionStatus.NotDetermined, app.Host.OnUiThread(() => permissions.GetNotificationPermissionStatus()).Result);
+            }
 
             // Location granted on the device: the notification soft ask goes straight to the tabs.
+            using var granted = AppDriver.Start();
             DeviceState.Update(state => state.LocationPermissionGranted = true);
-            NavigateFromRoot(app, "NotificationPermissionSoftAskPage");
-            Assert.Contains(TabsLine, app.Do("tap Not now"));
+            granted.SignUp();
+            Assert.Contains(TabsLine, granted.Do("tap Not now"));
         }
 
         [Fact]
-        public void SoftAskOverTheMessagesTabOpensTheNotificationSettingsAndCloses()
+        public void ChatClosedWithNotificationsOffShowsTheSoftAskOnceOverTheMessagesTab()
         {
             using var app = AppDriver.StartSignedUp();
             DeviceState.Update(state => state.NotificationsEnabled = false);
             app.Do("tab Messages");
 
-            // Shown modally over the tabs as the Messages tab does after the chat.
-            app.Host.OnUiThread(() => NavigationOf(Screen.VisiblePages(app.Host.Application).Last())
-                .NavigateAsync("NotificationPermissionSoftAskPage", new NavigationParameters { { "SoftAskShouldPop", true } }, useModalNavigation: true));
-            Assert.Contains("label: Stay in the loop", app.Host.WaitUntilIdle());
-
+            Assert.Contains("label: Stay in the loop", app.Do("tap 1 new message", "chatclosed"));
             var settings = app.Do("tap Allow notifications");
             Assert.Contains("Show notifications from BrasaBex?", settings);
             Assert.Contains("tabs: Hello, Ana | [Messages", settings);
 
-            app.Do("answer On");
-            var permissions = app.Resolve<IPermissionService>();
-            Assert.Equal(PermissionStatus.Granted, app.Host.OnUiThread(() => permissions.GetNotificationPermissionStatus()).Result);
+            var again = app.Do("answer Off", "tap Open live chat", "chatclosed");
+            Assert.DoesNotContain("Stay in the loop", again);
+            Assert.Contains("title: Messages", again);
         }
 
         /// <summary>
@@ -191,38 +184,6 @@ namespace BrasaBex.Tests
             {
                 return null;
             }
-        }
-
-        /// <summary>
-        /// Navigates with the navigation of the tabs' own page (MainPage), as the onboarding pages
-        /// are reached on a platform that asks.
-        /// </summary>
-        private static void NavigateFromRoot(AppDriver app, string name)
-        {
-            app.Host.OnUiThread(() => NavigationOf(((NavigationPage)app.Host.Application.MainPage).CurrentPage).NavigateAsync(name));
-            app.Host.WaitUntilIdle();
-        }
-
-        private static INavigationService NavigationOf(Page page)
-        {
-            return (INavigationService)typeof(ViewModelBase)
-                .GetProperty("NavigationService", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(page.BindingContext);
-        }
-
-        /// <summary>
-        /// Taps the button itself where a label above it reads the same (the host's "tap" takes
-        /// the first text that matches).
-        /// </summary>
-        private static string TapButton(AppDriver app, string text)
-        {
-            app.Host.OnUiThread(() =>
-            {
-                var page = (ContentPage)Screen.VisiblePages(app.Host.Application).Last();
-                var button = page.Descendants().OfType<Button>().Single(b => b.Text == text);
-                ((IButtonController)button).SendClicked();
-            });
-            return app.Host.WaitUntilIdle();
         }
     }
 }

@@ -6,6 +6,7 @@ namespace BrasaBex.Models
         Denied,
         NotDetermined,
         Provisional,
-        Undetermined
+        // Android's name for NotDetermined (notifications not yet turned on).
+        Undetermined = NotDetermined
     }
 }

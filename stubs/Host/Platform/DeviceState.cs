@@ -16,7 +16,10 @@ namespace BrasaBex.Droid.Platform
 
         public bool LocationPermissionGranted { get; set; }
 
-        public bool NotificationsEnabled { get; set; } = true;
+        /// <summary>
+        /// Off on a new device, as Android 13 and later keep them until the user allows them.
+        /// </summary>
+        public bool NotificationsEnabled { get; set; }
 
         public string FirebaseToken { get; set; }
 

@@ -156,12 +156,16 @@ namespace BrasaBex.Droid.Platform
             return target?.Kind == ItemKind.Row ? target.Cell : target?.Element;
         }
 
+        /// <summary>
+        /// Of the texts that match, a button's goes first: a title above it may read the same.
+        /// </summary>
         private static ScreenItem FindText(Screen screen, string text)
         {
             var targets = screen.Items.Concat(screen.HiddenItems)
                 .Where(i => i.Kind == ItemKind.Button || i.Kind == ItemKind.Label || i.Kind == ItemKind.Row
                     || i.Kind == ItemKind.Toolbar || i.Kind == ItemKind.Html)
-                .OrderBy(i => i.Order)
+                .OrderBy(i => i.Kind == ItemKind.Button || i.Kind == ItemKind.Toolbar ? 0 : 1)
+                .ThenBy(i => i.Order)
                 .ToList();
             return Find(targets, text, i => i.Text);
         }
