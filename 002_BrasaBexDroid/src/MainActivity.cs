@@ -61,6 +61,9 @@ namespace BrasaBex.Droid
             
             CachedImageRenderer.Init(false);
             
+            // This must be set before BlobCache is first used, or the cache uses a different
+            // store name.
+            BlobCache.ApplicationName = "BrasaBex_LifeStyle";
             MultiImageView.Init();
 
             CrossMediaManager.Current.Init();
@@ -144,10 +147,6 @@ namespace BrasaBex.Droid
         {
             public void RegisterTypes(IContainerRegistry containerRegistry)
             {
-                // This must be set before BlobCache is first used, or the cache uses a different
-                // store name.
-                BlobCache.ApplicationName = "BrasaBex_LifeStyle";
-
                 // Services
                 containerRegistry.RegisterSingleton<IBrowserService, Services.BrowserService>();
                 containerRegistry.RegisterSingleton<IChatService, Services.ChatService>();

@@ -3,7 +3,8 @@
 // Newtonsoft in PascalCase, as the app reads them; every call but opening a session needs the
 // X-Session-Token header of a live session.
 //   dotnet run --project stubs/BackEnd -- --urls http://127.0.0.1:5080
-// Optional: --MinimumAppVersion=X --LatestAppVersion=Y override Data/server.json.
+// Optional: each setting of Data/server.json, e.g. --MinimumAppVersion=X --LatestAppVersion=Y
+// --TimeToChangeImageMinutes=Z, overrides it.
 using System;
 using System.IO;
 using System.Text;
@@ -17,7 +18,7 @@ using Newtonsoft.Json;
 const string TokenHeader = "X-Session-Token";
 
 var builder = WebApplication.CreateBuilder(args);
-var store = new Store(Path.Combine(AppContext.BaseDirectory, "Data"), builder.Configuration["MinimumAppVersion"], builder.Configuration["LatestAppVersion"]);
+var store = new Store(Path.Combine(AppContext.BaseDirectory, "Data"), builder.Configuration);
 var app = builder.Build();
 
 app.MapPost("/api/sessions", (HttpContext context) =>

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -35,11 +36,10 @@ namespace BackEnd
         private readonly Dictionary<string, Member> members = new Dictionary<string, Member>();
         private readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
 
-        public Store(string dataFolder, string minimumAppVersion, string latestAppVersion)
+        public Store(string dataFolder, IConfiguration overrides)
         {
             settings = Read<ServerSettings>(dataFolder, "server.json");
-            settings.MinimumAppVersion = minimumAppVersion ?? settings.MinimumAppVersion;
-            settings.LatestAppVersion = latestAppVersion ?? settings.LatestAppVersion;
+            overrides.Bind(settings);
             phoneRules = Read<List<PhoneRule>>(dataFolder, "regions.json")
                 .ToDictionary(r => r.RegionCode, StringComparer.OrdinalIgnoreCase);
             templates = Read<List<NotificationTemplate>>(dataFolder, "notifications.json");

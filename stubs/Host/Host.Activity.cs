@@ -35,6 +35,9 @@ namespace BrasaBex.Droid
             Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
             ChatService.ConversationShown += OnConversationShown;
 
+            // This must be set before BlobCache is first used, or the cache uses a different
+            // store name.
+            BlobCache.ApplicationName = "BrasaBex_LifeStyle";
             MultiImageView.Init();
 
             Views.Scaler.Scaler.Initialize(ScreenSize);

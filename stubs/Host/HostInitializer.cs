@@ -1,6 +1,5 @@
 // Stands in for MainActivity.AndroidInitializer: registers the same platform services with the
 // same interfaces and lifetimes, the Android parts replaced by the host's stand-ins.
-using Akavache;
 using BrasaBex.Analytics;
 using BrasaBex.Droid.Analytics;
 using BrasaBex.Models;
@@ -14,10 +13,6 @@ namespace BrasaBex.Droid
     {
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            // This must be set before BlobCache is first used, or the cache uses a different
-            // store name.
-            BlobCache.ApplicationName = "BrasaBex_LifeStyle";
-
             // Services
             containerRegistry.RegisterSingleton<IBrowserService, Services.BrowserService>();
             containerRegistry.RegisterSingleton<IChatService, Services.ChatService>();

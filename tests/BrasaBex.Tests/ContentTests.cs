@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reactive.Linq;
+using System.Threading;
+using Akavache;
+using Akavache.Sqlite3;
 using BrasaBex.Droid.Platform;
 using BrasaBex.Services;
 using BrasaBex.ViewModels;
@@ -31,6 +36,7 @@ namespace BrasaBex.Tests
             app.Host.WaitUntilIdle();
             Assert.Contains("Events", bundled);
 
+            DeviceState.Update(state => state.NotificationsEnabled = true);
             app.SignUp();
             var home = app.Screen;
             Assert.Contains("label: Hello, Ana", home);
@@ -38,7 +44,10 @@ namespace BrasaBex.Tests
             Assert.DoesNotContain("Events", home);
             Assert.DoesNotContain("Summer offers", home);
 
-            Assert.Contains("row: Chef's table at Brasa", app.Do("tap Dining"));
+            // The bundled Events tile became Experiences, whose items are the server's.
+            var experiences = app.Do("tap Experiences");
+            Assert.Contains("row: Private museum tour", experiences);
+            Assert.Contains("row: Front-row concert seats", experiences);
             app.Do("back");
 
             // Perks holds one item on the server only: its tile opens that item's details.
@@ -48,6 +57,28 @@ namespace BrasaBex.Tests
             app.Do("tap exitX.png");
 
             Assert.Contains("[android] opens https://www.brasabex.example/benefits", app.Do("tap Card benefits"));
+        }
+
+        // Job 15: the tiles' image rotation number is kept in the device's cache across starts
+        // (each start a new process) until the server's image-change time is up.
+        [Fact]
+        public void TheTilesRotationNumberHoldsAcrossStartsUntilTheServersImageChangeTimeIsUp()
+        {
+            var server = BackEndServer.With("--TimeToChangeImageMinutes=0.3");
+            string dataFolder;
+            using (var app = AppDriver.StartSignedUp(server))
+            {
+                dataFolder = app.Host.DataFolder;
+            }
+
+            AppDriver.RunHostProcess(server, dataFolder, "quit");
+            var first = RotationNumber(dataFolder);
+            AppDriver.RunHostProcess(server, dataFolder, "quit");
+            Assert.Equal(first, RotationNumber(dataFolder));
+
+            Thread.Sleep(first.CreatedAt.AddSeconds(19) - DateTimeOffset.Now);
+            AppDriver.RunHostProcess(server, dataFolder, "quit");
+            Assert.True(RotationNumber(dataFolder).CreatedAt > first.CreatedAt);
         }
 
         [Fact]
@@ -207,6 +238,12 @@ namespace BrasaBex.Tests
             var profile = app.Host.OnUiThread(() => profiles.GetUserDetails()).Result;
             profile.SignUpDate = date;
             Assert.True(app.Host.OnUiThread(() => profiles.UpdateUserDetails(profile)).Result);
+        }
+
+        private static (int Number, DateTimeOffset CreatedAt) RotationNumber(string dataFolder)
+        {
+            using var cache = new SQLitePersistentBlobCache(Path.Combine(dataFolder, "BrasaBex_LifeStyle.db"));
+            return (cache.GetObject<int>("ImageRotationNumber").Wait(), cache.GetCreatedAt("ImageRotationNumber").Wait().Value);
         }
 
         private static T TopViewModel<T>(AppDriver app)

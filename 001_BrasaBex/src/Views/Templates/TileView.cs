@@ -44,6 +44,8 @@ namespace BrasaBex.Views.Templates
             placeholder.SetBinding(Image.SourceProperty, new Binding(nameof(PlaceholderImage), source: this));
 
             var background = new MultiImageView { Aspect = Aspect.AspectFill };
+            // The tile's item carries the server's image-change time, as the details page binds it.
+            background.SetBinding(MultiImageView.TimeToChangeProperty, new Binding("BindingContext.TimeToChangeImage", source: this));
             background.SetBinding(MultiImageView.ImagesSourceProperty, new Binding(nameof(Backgrounds), source: this));
 
             var title = new Label { TextColor = Color.White };
