@@ -151,14 +151,7 @@ namespace BrasaBex.Droid.Platform
                 return tab.Title;
             }
 
-            if (tab is NavigationPage navigation && !string.IsNullOrWhiteSpace(navigation.RootPage?.Title))
-            {
-                return navigation.RootPage.Title;
-            }
-
-            var icon = (tab.IconImageSource as FileImageSource)?.File
-                ?? ((tab as NavigationPage)?.RootPage?.IconImageSource as FileImageSource)?.File;
-            return icon ?? tab.GetType().Name;
+            return (tab.IconImageSource as FileImageSource)?.File ?? tab.GetType().Name;
         }
 
         public static string Normalize(string text)
@@ -168,11 +161,14 @@ namespace BrasaBex.Droid.Platform
 
         private void AddTabs(TabbedPage tabbed)
         {
+            // As BottomNavTabbedPageRenderer: one badge, on the tab titled as the concierge desk,
+            // shown while a tab root that has a badge makes it visible.
+            var badge = tabbed.Children.OfType<NavigationPage>().Select(tab => tab.RootPage)
+                .Any(root => GetProperty<bool>(root, "HasNotificationBadge") && GetProperty<bool>(root, "IsNotificationBadgeVisible"));
             var titles = tabbed.Children.Select(tab =>
             {
                 var title = TabTitle(tab);
-                var root = (tab as NavigationPage)?.RootPage ?? tab;
-                if (GetProperty<bool>(root, "HasNotificationBadge") && GetProperty<bool>(root, "IsNotificationBadgeVisible"))
+                if (badge && tab.Title == BrasaBex.Common.Strings.ConciergeDesk_Title)
                 {
                     title += " (•)";
                 }

@@ -429,10 +429,10 @@ namespace Prism.Navigation
 
         /// <summary>
         /// createTab=Nav|Page adds a Nav already holding Page as its root (MainPage looks at the
-        /// root as each tab is added); createTab=Page adds Page. selectedTab (same forms, or just
-        /// the root's name) selects a tab. Each tab root's IActiveAware view model is told whether
-        /// its tab is the current one once the tabs are created, again after the selection, and on
-        /// every change.
+        /// root as each tab is added), showing the root's title and icon; createTab=Page adds
+        /// Page. selectedTab (same forms, or just the root's name) selects a tab. Each tab root's
+        /// IActiveAware view model is told whether its tab is the current one once the tabs are
+        /// created, again after the selection, and on every change.
         /// </summary>
         private async Task BuildTabsAsync(TabbedPage tabbedPage, NavigationParameters parameters, List<(Page, NavigationParameters)> created)
         {
@@ -447,7 +447,12 @@ namespace Prism.Navigation
                         throw new InvalidOperationException($"createTab={tab}: {names[0]} is not a NavigationPage.");
                     }
 
-                    await tabNavigationPage.PushAsync(CreatePage(names[1], parameters, created), false);
+                    var root = CreatePage(names[1], parameters, created);
+                    await tabNavigationPage.PushAsync(root, false);
+
+                    // The tab shows its root's title and icon, and follows them as they change.
+                    tabNavigationPage.SetBinding(Page.TitleProperty, new Binding(nameof(Page.Title), source: root));
+                    tabNavigationPage.SetBinding(Page.IconImageSourceProperty, new Binding(nameof(Page.IconImageSource), source: root));
                 }
 
                 tabbedPage.Children.Add(tabPage);
