@@ -139,6 +139,16 @@ namespace BackEnd
         public List<string> Regions { get; set; }
     }
 
+    /// <summary>A notification the server sends a member, named by the phone number that keys
+    /// it (E.164, e.g. "+34612345678").</summary>
+    public class NewNotification
+    {
+        public string PhoneNumber { get; set; }
+        public string Title { get; set; }
+        public string Summary { get; set; }
+        public string FullContent { get; set; }
+    }
+
     /// <summary>Data/users.json: what a new member starts with.</summary>
     public class UserSeed
     {

@@ -71,6 +71,11 @@ app.MapPut("/api/profile/settings", (HttpContext context) =>
         return Results.NoContent();
     }));
 
+// Not a call of the app: the server's own sending of a push to a member, a new notification on
+// the server, answered with the push's data.
+app.MapPost("/admin/notifications", (HttpContext context) =>
+    Reply(context, async () => Json(200, store.Send(await Body<NewNotification>(context)))));
+
 app.Run();
 
 Member Member(HttpContext context) => store.Authenticate(context.Request.Headers[TokenHeader].ToString());

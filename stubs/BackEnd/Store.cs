@@ -306,6 +306,44 @@ namespace BackEnd
             }
         }
 
+        /// <summary>
+        /// A new notification for a member, sent now. Returns the data of the push that
+        /// announces it, as Firebase delivers it to the member's device.
+        /// </summary>
+        public Dictionary<string, string> Send(NewNotification request)
+        {
+            if (string.IsNullOrWhiteSpace(request?.Title))
+                throw new ApiError(400, "The notification needs a Title");
+
+            lock (gate)
+            {
+                if (request.PhoneNumber == null || !members.TryGetValue(request.PhoneNumber, out var member))
+                    throw new ApiError(404, $"No member with the phone number {request.PhoneNumber}");
+
+                var notification = new MemberNotification
+                {
+                    Id = Guid.NewGuid(),
+                    Template = new NotificationTemplate
+                    {
+                        Title = request.Title,
+                        Summary = request.Summary,
+                        SentUtc = DateTime.UtcNow,
+                        FullContent = request.FullContent
+                    }
+                };
+                member.Notifications.Add(notification);
+
+                var id = notification.Id.ToString();
+                return new Dictionary<string, string>
+                {
+                    { "notificationId", id },
+                    { "deepLink", "galmelor://notification/" + id },
+                    { "title", Fill(request.Title, member) },
+                    { "body", Fill(request.Summary, member) ?? "" }
+                };
+            }
+        }
+
         private static MemberNotification Find(Member member, Guid id)
             => member.Notifications.FirstOrDefault(n => n.Id == id)
                ?? throw new ApiError(404, $"No notification {id}");

@@ -3,6 +3,7 @@
 // Application (start, sleep, resume), the pushed notification and token events Android delivers,
 // and the flush at the end.
 using Akavache;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BrasaBex.Common;
@@ -43,7 +44,7 @@ namespace BrasaBex.Droid
 
             Log.Debug("LivePerson messaging: host stand-in");
 
-            // The launcher's intent carries no notification.
+            HandleIncomingPushNotification(Intent);
         }
 
         private void LoadApplication(Application app)
@@ -125,15 +126,24 @@ namespace BrasaBex.Droid
         }
 
         /// <summary>
-        /// A tapped notification, as MainActivity.HandleIncomingPushNotification reads it.
+        /// The extras of an intent (a tapped notification's), as
+        /// MainActivity.HandleIncomingPushNotification reads them.
         /// </summary>
-        private void HandleIncomingPushNotification(string notificationId, string deepLink)
+        private void HandleIncomingPushNotification(IDictionary<string, string> extras)
         {
-            if (!string.IsNullOrEmpty(deepLink))
+            if (extras != null)
             {
-                App.Resolve<IEventAggregator>()
-                    ?.GetEvent<OnPushNotificationReceivedEvent>()
-                    ?.Publish((notificationId ?? string.Empty, deepLink));
+                extras.TryGetValue("deepLink", out var deepLink);
+                var notificationId = extras.TryGetValue("notificationId", out var id) ? id : string.Empty;
+
+                // A missing or empty deep link publishes nothing. A missing notificationId is sent
+                // as an empty string.
+                if (!string.IsNullOrEmpty(deepLink))
+                {
+                    App.Resolve<IEventAggregator>()
+                        ?.GetEvent<OnPushNotificationReceivedEvent>()
+                        ?.Publish((notificationId, deepLink));
+                }
             }
         }
 

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using BrasaBex.Droid.Platform;
+using BrasaBex.Droid.PushNotification;
 using Xamarin.Forms;
 
 namespace BrasaBex.Droid
@@ -54,9 +55,16 @@ namespace BrasaBex.Droid
         public Application Application => application;
 
         /// <summary>
-        /// Starts the app and returns the first screen.
+        /// The extras of the intent the activity was started with: none from the launcher, a
+        /// tapped notification's when the host is started with "push ID DEEPLINK".
         /// </summary>
-        public string Start()
+        private IDictionary<string, string> Intent { get; set; }
+
+        /// <summary>
+        /// Starts the app, from the launcher or with "push ID DEEPLINK" from a tapped
+        /// notification, and returns the first screen.
+        /// </summary>
+        public string Start(params string[] arguments)
         {
             Directory.CreateDirectory(DataFolder);
             HttpActivity.Start();
@@ -67,6 +75,16 @@ namespace BrasaBex.Droid
             {
                 dialogs = new Dialogs();
                 Dialogs.Current = dialogs;
+                NotificationManager.Current = new NotificationManager();
+                if (arguments.FirstOrDefault() == "push")
+                {
+                    Intent = TapNotification(string.Join(" ", arguments.Skip(1)));
+                }
+                else if (arguments.Length > 0)
+                {
+                    Note("unknown start \"" + string.Join(" ", arguments) + "\"");
+                }
+
                 tracker = new PageTracker();
                 tracker.PageRendered += OnPageRendered;
                 OnCreate();
@@ -94,7 +112,7 @@ namespace BrasaBex.Droid
             var verb = (space < 0 ? command : command.Substring(0, space)).ToLowerInvariant();
             var rest = space < 0 ? string.Empty : command.Substring(space + 1).Trim();
 
-            if (inBackground && verb != "quit" && verb != "wait")
+            if (inBackground && verb != "quit" && verb != "wait" && verb != "arrive")
             {
                 // The user opens the app again from the launcher.
                 inBackground = false;
@@ -132,10 +150,10 @@ namespace BrasaBex.Droid
                     Note(OnUiThread(() => input.Answer(rest)));
                     break;
                 case "push":
-                    var parts = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
-                    var notificationId = parts.Length == 2 ? parts[0] : string.Empty;
-                    var deepLink = parts.Length == 2 ? parts[1] : parts.FirstOrDefault();
-                    OnUiThread(() => HandleIncomingPushNotification(notificationId, deepLink));
+                    OnUiThread(() => HandleIncomingPushNotification(TapNotification(rest)));
+                    break;
+                case "arrive":
+                    OnUiThread(() => new LCFirebaseMessagingService().OnMessageReceived(PushData(rest)));
                     break;
                 case "token":
                     OnUiThread(() => OnTokenRefresh(rest));
@@ -175,7 +193,7 @@ namespace BrasaBex.Droid
         /// <summary>
         /// The screen as it is now, without running anything.
         /// </summary>
-        public string Screen => OnUiThread(() => Platform.Screen.Read(application, dialogs).ToString());
+        public string Screen => OnUiThread(() => NotificationManager.Current + Platform.Screen.Read(application, dialogs).ToString());
 
         /// <summary>
         /// Ends the app as Android does when the activity is finished.
@@ -216,6 +234,51 @@ namespace BrasaBex.Droid
             inBackground = true;
             DeviceOutput.Print("back leaves the app: it goes to the background");
             OnStop();
+        }
+
+        /// <summary>
+        /// A tap on a notification, "ID DEEPLINK" (or "DEEPLINK"): the tray's, else a new one.
+        /// </summary>
+        private static IDictionary<string, string> TapNotification(string arguments)
+        {
+            var parts = arguments.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            var notificationId = parts.Length == 2 ? parts[0] : string.Empty;
+            var deepLink = parts.Length == 2 ? parts[1] : parts.FirstOrDefault();
+            return NotificationManager.Current.Tap(notificationId, deepLink);
+        }
+
+        /// <summary>
+        /// The data of a push that arrives, "ID DEEPLINK TITLE BODY": ID "-" for none (a chat
+        /// message), TITLE "quoted" when it has spaces, BODY the rest; TITLE and BODY may be left
+        /// out.
+        /// </summary>
+        private static Dictionary<string, string> PushData(string arguments)
+        {
+            var parts = arguments.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            var data = new Dictionary<string, string>();
+            if (parts.Length > 0 && parts[0] != "-")
+            {
+                data["notificationId"] = parts[0];
+            }
+
+            if (parts.Length > 1)
+            {
+                data["deepLink"] = parts[1];
+            }
+
+            var rest = parts.Length > 2 ? parts[2].Trim() : string.Empty;
+            if (rest.Length > 0)
+            {
+                var quoted = rest.StartsWith("\"") && rest.IndexOf('"', 1) > 0;
+                var end = quoted ? rest.IndexOf('"', 1) : rest.IndexOf(' ');
+                data["title"] = quoted ? rest.Substring(1, end - 1) : end < 0 ? rest : rest.Substring(0, end);
+                if (end >= 0 && rest.Substring(end + 1).Trim().Length > 0)
+                {
+                    data["body"] = rest.Substring(end + 1).Trim();
+                }
+            }
+
+            return data;
         }
 
         private void Note(string message)

@@ -89,13 +89,14 @@ namespace BrasaBex.Tests
         public string Screen => Host.Screen;
 
         /// <summary>
-        /// Starts the app on a new device, or on the given one's data (a second start).
+        /// Starts the app on a new device, or on the given one's data (a second start), with the
+        /// host's start arguments.
         /// </summary>
-        public static AppDriver Start(BackEndServer server = null, string dataFolder = null)
+        public static AppDriver Start(BackEndServer server = null, string dataFolder = null, params string[] arguments)
         {
             Environment.SetEnvironmentVariable("BRASABEX_API_URL", (server ?? BackEndServer.With()).Url);
             var host = new Host(dataFolder ?? Path.Combine(Path.GetTempPath(), "brasabex-tests", Guid.NewGuid().ToString("N")));
-            host.Start();
+            host.Start(arguments);
             return new AppDriver(host);
         }
 

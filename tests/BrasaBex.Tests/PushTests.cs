@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Reactive.Linq;
+using System.Text.RegularExpressions;
 using BrasaBex.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -79,6 +80,47 @@ namespace BrasaBex.Tests
             Assert.Contains("title: Travel", screen);
         }
 
+        // Job 14: a push that arrives for a new notification on the server shows in the tray, the
+        // Messages tab counts it when next shown, and viewing it takes it out of the tray.
+        [Fact]
+        public void ArrivingPushShowsInTheTrayAndCountsOnTheMessagesTab()
+        {
+            var phone = "6" + Random.Shared.Next(10000000, 99999999);
+            using var app = AppDriver.Start();
+            app.SignUp(phone: phone);
+            var unread = UnreadCount(app.Do("tab Messages"));
+            app.Do("tab Menu");
+
+            using var http = new HttpClient();
+            var sent = new JObject { ["PhoneNumber"] = "+34" + phone, ["Title"] = "Sunset sailing", ["Summary"] = "Two hours on the bay", ["FullContent"] = "<p>Sail at sunset.</p>" };
+            var reply = http.PostAsync(BackEndServer.With().Url + "admin/notifications", new StringContent(sent.ToString())).Result;
+            var push = JObject.Parse(reply.Content.ReadAsStringAsync().Result);
+
+            var screen = app.Do($"arrive {push["notificationId"]} {push["deepLink"]} \"{push["title"]}\" {push["body"]}");
+            Assert.Contains("tray: Sunset sailing — Two hours on the bay", screen);
+            Assert.Equal(unread + 1, UnreadCount(app.Do("tab Messages")));
+
+            screen = app.Do("tap Sunset sailing");
+            Assert.Contains("html: Sail at sunset.", screen);
+            Assert.DoesNotContain("tray:", screen);
+        }
+
+        // Job 14: a notification tapped while the app isn't running starts it on its page, over
+        // the tabs.
+        [Fact]
+        public void StartFromATappedNotificationOpensItsPage()
+        {
+            string dataFolder;
+            using (var app = AppDriver.StartSignedUp())
+            {
+                dataFolder = app.Host.DataFolder;
+            }
+
+            using var again = AppDriver.Start(dataFolder: dataFolder, arguments: new[] { "push", "7", "galmelor://content/101" });
+            Assert.Contains("label: Chef's table at Brasa", again.Screen);
+            Assert.Contains("tabs: [Hello, Ana]", again.Do("back"));
+        }
+
         // Pushes are only handled once the user has signed up.
         [Fact]
         public void TappedNotificationBeforeSignUpIsIgnored()
@@ -89,6 +131,11 @@ namespace BrasaBex.Tests
 
             Assert.Contains("button: Get started", screen);
             Assert.DoesNotContain("Travel", screen);
+        }
+
+        private static int UnreadCount(string screen)
+        {
+            return int.Parse(Regex.Match(screen, "(\\d+) new notifications").Groups[1].Value);
         }
 
         /// <summary>

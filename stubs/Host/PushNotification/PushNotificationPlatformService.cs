@@ -1,7 +1,7 @@
 // Stands in for BrasaBex.Droid.PushNotification.PushNotificationPlatformService (Firebase and the
-// Android notification tray): the token comes from the Firebase stand-in. The host posts no
-// notifications to a tray (a "push" command is a notification already tapped, which Android
-// removes), so there is never one left to dismiss.
+// Android notification tray): the token comes from the Firebase stand-in, and notifications are
+// dismissed from the host's tray by tag, as Android's are.
+using System.Linq;
 using System.Threading.Tasks;
 using BrasaBex.Services;
 
@@ -22,14 +22,31 @@ namespace BrasaBex.Droid.PushNotification
             });
         }
 
-        public Task DismissPushNotification(string id)
+        public async Task DismissPushNotification(string id)
         {
-            return Task.CompletedTask;
+            await DismissNotifications(id);
         }
 
-        public Task DismissAllChatNotifications()
+        public async Task DismissAllChatNotifications()
         {
-            return Task.CompletedTask;
+            await DismissNotifications("chat");
+        }
+
+        /// <summary>
+        /// Cancels every active notification whose tag equals id. Ids are read from the tray
+        /// because the posted ids are random.
+        /// </summary>
+        private Task DismissNotifications(string id)
+        {
+            return Task.Run(() =>
+            {
+                var notificationManager = NotificationManager.Current;
+                var notifications = notificationManager.GetActiveNotifications();
+                foreach (var n in notifications.Where(n => n.Tag == id))
+                {
+                    notificationManager.Cancel(id, n.Id);
+                }
+            });
         }
     }
 }
