@@ -92,7 +92,7 @@ namespace BrasaBex
             containerRegistry.RegisterForNavigation<ContentListPage>();
             containerRegistry.RegisterForNavigation<DetailsPage>();
             containerRegistry.RegisterForNavigation<FullScreenVideoPage>();
-            containerRegistry.RegisterForNavigation<FullScreenVideoPage, FullScreenVideoViewModel>("AndroidFullScreenVideoPage");
+            containerRegistry.RegisterForNavigation<AndroidFullScreenVideoPage, FullScreenVideoViewModel>(nameof(AndroidFullScreenVideoPage));
             containerRegistry.RegisterForNavigation<NotificationDetailPage>();
             containerRegistry.RegisterForNavigation<SettingsPage>();
             containerRegistry.RegisterForNavigation<ProfileSettingsPage>();

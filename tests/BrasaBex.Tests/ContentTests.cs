@@ -4,6 +4,7 @@ using System.Linq;
 using BrasaBex.Droid.Platform;
 using BrasaBex.Services;
 using BrasaBex.ViewModels;
+using BrasaBex.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -152,26 +153,29 @@ namespace BrasaBex.Tests
         }
 
         [Fact]
-        public void FullScreenVideoOpensFromDetailsTogglesItsControlsMutesAndCloses()
+        public void FullScreenVideoPlaysEachItemsVideoAndClosesByItsButtonOrTheBackKey()
         {
             using var app = AppDriver.StartSignedUp();
             app.Do("tap Travel", "tap Hotels", "tap Suite upgrade");
 
-            var video = app.Do("tap videoPlay.png");
-            Assert.Contains("[android] the screen turns to landscape", video);
-            Assert.Contains("videoClose.png", video);
-            Assert.Equal("https://cdn.brasabex.example/video/suite-upgrade.mp4", TopViewModel<FullScreenVideoViewModel>(app).VideoUrl);
-
-            Assert.Contains("videoPause.png", app.Do("tap videoPlay.png"));
-            Assert.Contains("videoMute.png", app.Do("tap videoAudioOn.png"));
-            Assert.Contains("videoAudioOn.png", app.Do("tap videoMute.png"));
-
+            // The details' video button goes through Routes.FullScreenVideo, Android's own page.
+            var suite = app.Do("tap videoPlay.png");
+            Assert.IsType<AndroidFullScreenVideoPage>(app.Host.OnUiThread(() => Screen.VisiblePages(app.Host.Application).Last()));
+            Assert.Contains("[android] the screen turns to landscape", suite);
+            Assert.Contains("video: https://cdn.brasabex.example/video/suite-upgrade.mp4 (Playing)", suite);
             Assert.DoesNotContain("videoClose.png", TapVideo(app));
             Assert.Contains("videoClose.png", TapVideo(app));
 
-            var details = app.Do("tap videoClose.png");
-            Assert.Contains("[android] the screen turns to portrait", details);
-            Assert.Contains("label: Suite upgrade", details);
+            var closed = app.Do("tap videoClose.png");
+            Assert.Contains("[android] the screen turns to portrait", closed);
+            Assert.Contains("label: Suite upgrade", closed);
+
+            // Another item's details, from a tapped notification: its own video; the back key closes it.
+            app.Do("push 1 galmelor://content/302");
+            Assert.Contains("video: https://cdn.brasabex.example/video/concerts.mp4 (Playing)", app.Do("tap videoPlay.png"));
+            var back = app.Do("back");
+            Assert.Contains("[android] the screen turns to portrait", back);
+            Assert.Contains("label: Front-row concert seats", back);
         }
 
         [Fact]

@@ -284,6 +284,12 @@ namespace BrasaBex.Droid.Platform
                 return;
             }
 
+            if (element is MediaManager.Forms.VideoView videoView)
+            {
+                Add(ItemKind.Media, null, "video: " + videoView.Source + " (" + videoView.State + ")", depth, videoView);
+                return;
+            }
+
             var stateProperty = element.GetType().GetProperty("State");
             if (stateProperty?.PropertyType == typeof(bool))
             {
