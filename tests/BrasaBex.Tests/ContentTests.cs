@@ -65,21 +65,33 @@ namespace BrasaBex.Tests
         [Fact]
         public void TheTilesRotationNumberHoldsAcrossStartsUntilTheServersImageChangeTimeIsUp()
         {
-            var server = BackEndServer.With("--TimeToChangeImageMinutes=0.3");
+            var server = BackEndServer.With("--TimeToChangeImageMinutes=0.25");
             string dataFolder;
             using (var app = AppDriver.StartSignedUp(server))
             {
                 dataFolder = app.Host.DataFolder;
             }
 
+            // The sign-up's number has run out: the next start draws a new one, which the start
+            // after it keeps.
+            WaitUntilImageChangeTimeIsUp(RotationNumber(dataFolder).CreatedAt);
             AppDriver.RunHostProcess(server, dataFolder, "quit");
             var first = RotationNumber(dataFolder);
             AppDriver.RunHostProcess(server, dataFolder, "quit");
             Assert.Equal(first, RotationNumber(dataFolder));
 
-            Thread.Sleep(first.CreatedAt.AddSeconds(19) - DateTimeOffset.Now);
+            WaitUntilImageChangeTimeIsUp(first.CreatedAt);
             AppDriver.RunHostProcess(server, dataFolder, "quit");
             Assert.True(RotationNumber(dataFolder).CreatedAt > first.CreatedAt);
+        }
+
+        private static void WaitUntilImageChangeTimeIsUp(DateTimeOffset createdAt)
+        {
+            var wait = createdAt.AddSeconds(16) - DateTimeOffset.Now;
+            if (wait > TimeSpan.Zero)
+            {
+                Thread.Sleep(wait);
+            }
         }
 
         [Fact]
