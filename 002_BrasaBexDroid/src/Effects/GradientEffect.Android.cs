@@ -153,9 +153,9 @@ namespace BrasaBex.Droid.Effects
                     viewGroup.AddView(gradientView, 0);
                 }
 
-                // Uses the group's own position in its parent as the default area for the
-                // gradient.
-                Rect rectangle = new Rect(viewGroup.Left, viewGroup.Top, viewGroup.Right, viewGroup.Bottom);
+                // Uses the group's whole area, in the group's own coordinates, as the default area
+                // for the gradient.
+                Rect rectangle = new Rect(0, 0, viewGroup.Width, viewGroup.Height);
 
                 // Before the first layout the rectangle is empty, and the view is left where it
                 // is.

@@ -63,6 +63,11 @@ namespace BrasaBex.Droid.Effects
 
                 Rect textBounds = new Rect();
 
+                // Text that already fits keeps its size, so no further layout is started.
+                paint.GetTextBounds(textView.Text, 0, textView.Text.Length, textBounds);
+                if (paint.MeasureText(textView.Text) < (float)textView.Width && textBounds.Height() < (float)textView.Height)
+                    return;
+
                 // Halves the gap until it is within 0.5px; each size that overflows becomes the
                 // new upper bound.
                 while (minTextSize - maxTextSize > threshold)
@@ -76,8 +81,8 @@ namespace BrasaBex.Droid.Effects
                         maxTextSize = newTextSize;
                 }
 
-                // Uses the largest size known to fit. This causes another layout, which starts
-                // again from the new smaller size.
+                // Uses the largest size known to fit. This causes another layout, in which the text
+                // fits and the size is kept.
                 textView.SetTextSize(ComplexUnitType.Px, maxTextSize);
             }
 

@@ -108,6 +108,8 @@ namespace BrasaBex.Droid.Effects
 
         protected override void OnDetached()
         {
+            if (FormsSwitch != null)
+                FormsSwitch.Toggled -= OnToggled;
         }
     }
 }

@@ -127,7 +127,7 @@ namespace BrasaBex.Droid.PushNotification
                 var connection = url.OpenConnection();
                 connection.DoInput = true;
                 connection.Connect();
-                var stream = connection.InputStream;
+                using var stream = connection.InputStream;
                 Bitmap bitmap = await BitmapFactory.DecodeStreamAsync(stream);
                 return bitmap;
             }

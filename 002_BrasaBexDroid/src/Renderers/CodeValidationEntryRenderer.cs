@@ -48,10 +48,10 @@ namespace BrasaBex.Droid.Renderers
 
         private void OnKeyPress(object sender, View.KeyEventArgs e)
         {
-            if (e.KeyCode == Keycode.Del && e.Event.Action == KeyEventActions.Up)
+            if (e.KeyCode == Keycode.Del && e.Event.Action == KeyEventActions.Down)
             {
-                // Only on an empty field, so deleting a real character does not also signal a step
-                // back.
+                // Checked on key down, before the EditText deletes, and only on an empty field, so
+                // deleting a real character does not also signal a step back.
                 if (Element is CodeValidationEntry codeValidationEntry && string.IsNullOrEmpty(codeValidationEntry.Text))
                 {
                     codeValidationEntry.OnBackspacePressed();

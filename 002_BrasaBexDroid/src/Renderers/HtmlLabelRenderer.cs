@@ -107,7 +107,7 @@ namespace BrasaBex.Droid.Renderers
                 return;
             }
 
-            var spannableText = new SpannableString(Control.Text);
+            var spannableText = new SpannableString(Control.TextFormatted);
             Control.MovementMethod = LinkMovementMethod.Instance;
             var strBuilder = new SpannableStringBuilder(spannableText);
             Java.Lang.Object[] urls = strBuilder.GetSpans(0, spannableText.Length(), Java.Lang.Class.FromType(typeof(URLSpan)));
@@ -115,8 +115,13 @@ namespace BrasaBex.Droid.Renderers
             {
                 MakeLinkClickable(strBuilder, (URLSpan)span);
             }
+            Control.SetText(strBuilder, TextView.BufferType.Spannable);
 
-            Control.SetLinkTextColor(Element.TextColor.ToAndroid());
+            // A default text colour keeps the theme's link colour.
+            if (!Element.TextColor.IsDefault)
+            {
+                Control.SetLinkTextColor(Element.TextColor.ToAndroid());
+            }
         }
 
         private void MakeLinkClickable(ISpannable strBuilder, URLSpan span)
@@ -128,7 +133,7 @@ namespace BrasaBex.Droid.Renderers
             // The clickable span takes the URL span's exact range and flags, then the URL span is
             // dropped so only one handler reacts.
             strBuilder.SetSpan(clickable, start, end, flags);
-            // Spans are changed on a copy that is never assigned back to Control.
+            // Spans are changed on a copy, which SetupLinks then assigns to Control.
             strBuilder.RemoveSpan(span);
         }
 

@@ -71,7 +71,7 @@ namespace BrasaBex.Droid.Renderers
                 (Entry.IconDisplayMode == IconEntry.DisplayMode.Always
                 || Entry.IconDisplayMode == IconEntry.DisplayMode.WhenNotEmpty && !string.IsNullOrEmpty(Entry.Text)))
             {
-                Control.SetCompoundDrawablesWithIntrinsicBounds(null, null, GetDrawable(Entry.Icon, Entry.IconWidth, Entry.IconHeight), null);
+                Control.SetCompoundDrawables(null, null, GetDrawable(Entry.Icon, Entry.IconWidth, Entry.IconHeight), null);
                 Control.SetOnTouchListener(new OnTouchListener(Entry.OnIconTapped));
                 return;
             }
@@ -80,17 +80,17 @@ namespace BrasaBex.Droid.Renderers
             Control.SetOnTouchListener(null);
         }
 
-        private BitmapDrawable GetDrawable(string icon, double iconWidth, double iconHeight)
+        private Drawable GetDrawable(string icon, double iconWidth, double iconHeight)
         {
             // Resource names are lowercase, so the icon name is lowered before lookup; an unknown
             // name yields id 0.
             var id = Resources.GetIdentifier(icon.ToLowerInvariant(), "drawable", Context.PackageName);
             var drawable = ContextCompat.GetDrawable(Context, id);
-            // Only bitmap drawables work here; a vector or other drawable fails the cast.
-            var bitmap = ((BitmapDrawable)drawable).Bitmap;
             var density = Context.Resources.DisplayMetrics.Density;
-            // Width and height are in dp and converted to px: 24 dp at density 3 gives 72 px.
-            return new BitmapDrawable(Resources, Android.Graphics.Bitmap.CreateScaledBitmap(bitmap, (int)(iconWidth * density), (int)(iconHeight * density), false));
+            // Width and height are in dp and converted to px: 24 dp at density 3 gives 72 px. Set as
+            // bounds, so bitmap, vector and other drawables are all scaled.
+            drawable.SetBounds(0, 0, (int)(iconWidth * density), (int)(iconHeight * density));
+            return drawable;
         }
 
         private void UpdateFont()
@@ -111,7 +111,7 @@ namespace BrasaBex.Droid.Renderers
             public bool OnTouch(View view, MotionEvent evt)
             {
                 if (evt.Action == MotionEventActions.Up &&
-                    evt.RawX >= GetIconX((FormsEditText)view))
+                    evt.GetX() >= GetIconX((FormsEditText)view))
                 {
                     action();
                     return true;
@@ -123,7 +123,7 @@ namespace BrasaBex.Droid.Renderers
 
             private int GetIconX(FormsEditText entry)
             {
-                return entry.Right - entry.GetCompoundDrawables()[2].Bounds.Width();
+                return entry.Width - entry.GetCompoundDrawables()[2].Bounds.Width();
             }
         }
     }

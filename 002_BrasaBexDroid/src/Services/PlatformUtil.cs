@@ -19,7 +19,7 @@ namespace BrasaBex.Droid.Services
             var context = CrossCurrentActivity.Current.AppContext;
             var uri = Uri.Parse(MarketSystemUrl + "?id=" + context.PackageName);
             var marketIntent = new Intent(Intent.ActionView, uri);
-            marketIntent.AddFlags(ActivityFlags.NoHistory | ActivityFlags.ClearWhenTaskReset | ActivityFlags.MultipleTask);
+            marketIntent.AddFlags(ActivityFlags.NewTask | ActivityFlags.NoHistory | ActivityFlags.ClearWhenTaskReset | ActivityFlags.MultipleTask);
 
             try
             {
@@ -27,7 +27,7 @@ namespace BrasaBex.Droid.Services
             }
             catch (ActivityNotFoundException)
             {
-                context.StartActivity(new Intent(Intent.ActionView, Uri.Parse(PlayStoreUri())));
+                context.StartActivity(new Intent(Intent.ActionView, Uri.Parse(PlayStoreUri())).AddFlags(ActivityFlags.NewTask));
             }
         }
         
