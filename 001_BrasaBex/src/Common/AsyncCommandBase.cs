@@ -10,8 +10,22 @@ namespace BrasaBex.Common
     {
         public abstract Task ExecuteAsync(object parameter);
         public abstract bool CanExecute(object parameter = null);
-        protected bool IsExecuting { get; private set; }
+        private bool isExecuting;
         public event EventHandler CanExecuteChanged;
+
+        /// <summary>
+        /// Bound views are told on each change, so they show the command as unavailable while it
+        /// runs.
+        /// </summary>
+        protected bool IsExecuting
+        {
+            get => isExecuting;
+            private set
+            {
+                isExecuting = value;
+                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
 
         /// <summary>
         /// Async void cannot be awaited by callers, so failures are caught and logged here rather

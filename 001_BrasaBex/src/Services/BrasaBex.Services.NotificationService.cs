@@ -183,17 +183,22 @@ namespace BrasaBex.Services
         {
             await loadingService.StartLoading(LoadingKeys.Notification);
 
-            var session = await sessionService.OpenSession(SessionCallSource.Profile);
+            NotificationListResponse? notifications;
+            try
+            {
+                var session = await sessionService.OpenSession(SessionCallSource.Profile);
 
-            // Pages are requested twenty at a time; a null continuation token asks for the first
-            // page.
-            var notifications = await Execute(() =>
-                    notificationApi.FetchNotifications(session.SessionToken!, 20, continuationToken),
-                DefaultPolicy);
-
-            // Loading is only finished after a successful fetch; if Execute throws, this line is
-            // skipped.
-            await loadingService.FinishLoading(LoadingKeys.Notification);
+                // Pages are requested twenty at a time; a null continuation token asks for the
+                // first page.
+                notifications = await Execute(() =>
+                        notificationApi.FetchNotifications(session.SessionToken!, 20, continuationToken),
+                    DefaultPolicy);
+            }
+            finally
+            {
+                // Loading is finished whether the fetch succeeds or throws.
+                await loadingService.FinishLoading(LoadingKeys.Notification);
+            }
 
             // A missing response becomes an empty list with no continuation, which
             // FetchNextNotifications treats as the last page.

@@ -118,9 +118,9 @@ namespace BrasaBex.Services
 
             var item = c.Items.SingleOrDefault(x => x.Id == id);
 
-            // The parent category is looked up through the item's ParentId; SingleOrDefault throws
-            // if two entries share an id.
-            return (c.Categories.SingleOrDefault(x => x.Id == item.ParentId), item);
+            // The parent category is looked up through the item's ParentId; an unknown id gives
+            // neither. SingleOrDefault throws if two entries share an id.
+            return (c.Categories.SingleOrDefault(x => x.Id == item?.ParentId), item);
         }
 
         public async Task<Category> GetCategory(int id)
@@ -163,17 +163,23 @@ namespace BrasaBex.Services
                     // turns; only the first caller that finds no refresh in flight starts one, and
                     // later callers reuse refreshContentObservable.
                     await refreshContentSemaphore.WaitAsync();
-                    if (refreshContentObservable == null)
+                    try
                     {
-                        // The session source depends on whether onboarding is still in progress;
-                        // the refresh is forced so the timer check does not skip the first refresh
-                        // after launch.
-                        var source = settingsService.Get<bool>("IsOnboardingSession")
-                            ? SessionCallSource.Onboarding
-                            : SessionCallSource.OpenApp;
-                        await RefreshContentAsync(source, true);
+                        if (refreshContentObservable == null)
+                        {
+                            // The session source depends on whether onboarding is still in
+                            // progress; the refresh is forced so the timer check does not skip the
+                            // first refresh after launch.
+                            var source = settingsService.Get<bool>("IsOnboardingSession")
+                                ? SessionCallSource.Onboarding
+                                : SessionCallSource.OpenApp;
+                            await RefreshContentAsync(source, true);
+                        }
                     }
-                    refreshContentSemaphore.Release();
+                    finally
+                    {
+                        refreshContentSemaphore.Release();
+                    }
 
                     // Subscribers that arrive after a refresh started wait on the same observable
                     // and get a second emission with the fetched content, so the query runs on

@@ -72,9 +72,16 @@ namespace BrasaBex.Services
         public bool IsMenuItem(string deeplink)
         {
             // GetId throws rather than returning null, so a menu link without exactly one id
-            // segment throws here instead of returning false.
-            return mapper.Map<string, string>(deeplink) == "menu" &&
-                   GetId(deeplink) != null;
+            // segment is caught and answered false.
+            try
+            {
+                return mapper.Map<string, string>(deeplink) == nameof(MenuPage) &&
+                       GetId(deeplink) != null;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
         }
 
         public bool IsConcierge(string deeplink)

@@ -65,7 +65,7 @@ namespace BrasaBex.Services
         /// Only a token that differs from the stored one is saved and a session reopened with it;
         /// repeats of the same token do nothing.
         /// </summary>
-        void OnPushTokenReceived(string token)
+        async void OnPushTokenReceived(string token)
         {
             // Runs from an event subscription, so errors are logged rather than thrown.
             try
@@ -77,8 +77,8 @@ namespace BrasaBex.Services
                 var currentToken = GetPushNotificationToken();
                 if (currentToken != token)
                 {
-                    SetPushNotificationToken(token);
-                    sessionService.OpenSessionWithNewToken(SessionCallSource.OnPushRegistered, token);
+                    await SetPushNotificationToken(token);
+                    await sessionService.OpenSessionWithNewToken(SessionCallSource.OnPushRegistered, token);
                 }
             }
             catch (Exception ex)

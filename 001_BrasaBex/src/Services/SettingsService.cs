@@ -19,8 +19,7 @@ namespace BrasaBex.Services
         public Task Set(string key, object value)
         {
             dictionary[key] = value;
-            // Every write persists all properties. Save dereferences Application.Current, so this
-            // needs a running application even when the fallback dictionary is used.
+            // Every write persists all properties when an application is running.
             return Save();
         }
 
@@ -53,7 +52,7 @@ namespace BrasaBex.Services
 
         private Task Save()
         {
-            return Application.Current.SavePropertiesAsync();
+            return Application.Current?.SavePropertiesAsync() ?? Task.CompletedTask;
         }
     }
 }

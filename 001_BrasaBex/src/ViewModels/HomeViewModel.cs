@@ -189,7 +189,7 @@ namespace BrasaBex.ViewModels
 
 		private static bool IsContentDeeplink(NavigationDetails navigationDetails) =>
 			!navigationDetails.IsModal 
-			&& (navigationDetails.Route == Routes.ContentListPage || navigationDetails.Route == Routes.ContentListPage);
+			&& (navigationDetails.Route == Routes.ContentListPage || navigationDetails.Route == "DetailsPage");
 
 		private async Task NavigateToDeeplinkiOS(NavigationDetails deeplink)
 		{

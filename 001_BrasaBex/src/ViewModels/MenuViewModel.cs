@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using BrasaBex.Common;
 using BrasaBex.Events;
+using BrasaBex.Extensions;
 using BrasaBex.Repository.Models;
 using BrasaBex.Services;
 using Prism.Events;
@@ -45,7 +46,7 @@ namespace BrasaBex.ViewModels
             // entries with no URL can never be tapped.
             OnItemTappedCommand = new AsyncCommand<MenuItem>(NavigateToMenuItem, (item) => !string.IsNullOrEmpty(item.Url));
             // The subscription holds this view model for as long as the event aggregator keeps it.
-            this.eventAggregator.GetEvent<OnDeeplinkReceivedEvent>().Subscribe(async navigationDetails => await OpenDeeplinkPage(navigationDetails));
+            this.eventAggregator.GetEvent<OnDeeplinkReceivedEvent>().Subscribe(navigationDetails => OpenDeeplinkPage(navigationDetails).FireAndForgetSafeAsync());
         }
 
 

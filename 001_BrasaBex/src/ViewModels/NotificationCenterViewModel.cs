@@ -228,8 +228,8 @@ namespace BrasaBex.ViewModels
         private void RefreshContent()
         {
             // Skipped until the first fetch has started, so OnActivated does not duplicate it, and
-            // skipped once after a return from details or a deep link. The badges are still
-            // updated from the cache either way.
+            // skipped once after a return from details or a deep link to this tab. The badges are
+            // still updated from the cache either way.
             if (!dontRefresh && !isInitialLoad)
             {
                 notificationService.FetchNotifications().Subscribe(OnFetchNotifications, OnFetchError);
@@ -423,11 +423,10 @@ namespace BrasaBex.ViewModels
         {
             try
             {
-                // This is set for every deep link, so the next refresh is skipped even when the
-                // route belongs to another tab.
-                dontRefresh = true;
                 if (navigationDetails.Route == "NotificationCenterPage" || navigationDetails.Route == "NotificationDetailPage")
                 {
+                    // Only a deep link to this tab skips the next refresh.
+                    dontRefresh = true;
                     await NavigationService.GoBackAsync(useModalNavigation: true);
                     if (!IsiOS)
                         await Task.Delay(300); // Android is slow and IsActive does not execute correctly if not enough time between GoBackAsync and IsActive

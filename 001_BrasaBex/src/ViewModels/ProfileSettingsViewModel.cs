@@ -66,9 +66,9 @@ namespace BrasaBex.ViewModels
 
         private void OnCountriesLoaded(object sender, System.EventArgs e)
         {
-            // Needs userData to be loaded; this runs on country load, which can come before or
-            // after the profile fetch.
-            Country = Countries.FirstOrDefault(c => c.RegionCode == userData.RegionCode);
+            // This runs on country load, which can come before or after the profile fetch; before
+            // it no country is selected.
+            Country = Countries.FirstOrDefault(c => c.RegionCode == userData?.RegionCode);
         }
 
         public async Task<bool> CanGoBack()
@@ -137,7 +137,7 @@ namespace BrasaBex.ViewModels
                     {
                         // this is only done when the user changes the e-mail; if the e-mail is changed,
                         // the session needs to be updated so the chat works with the new e-mail
-                        if (!(Email.Value?.Equals(userData.Email) ?? true))
+                        if (!(Email.Value?.Equals(userData?.Email) ?? true))
                         {
                             var token = pushNotificationsService.GetPushNotificationToken();
                             await sessionService.OpenSessionWithNewToken(SessionCallSource.Profile, token);
@@ -157,6 +157,7 @@ namespace BrasaBex.ViewModels
             catch (Exception ex)
             {
                 Log.Error("Unknown exception " + ex.Message, ex);
+                await dialogService.DisplayAlertAsync(Strings.Error, Utils.GetErrorMessage(SessionErrorStatus.Unkown), Strings.OK);
 
                 return false;
             }

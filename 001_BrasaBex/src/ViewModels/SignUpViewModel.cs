@@ -9,6 +9,7 @@ using BrasaBex.Services;
 using BrasaBex.ViewModels.Validations;
 using Prism.Commands;
 using Prism.Navigation;
+using Prism.Services;
 using Xamarin.Forms;
 
 namespace BrasaBex.ViewModels
@@ -27,12 +28,13 @@ namespace BrasaBex.ViewModels
         private readonly IConnectivityService connectivityService;
         private readonly ISessionService sessionService;
         private readonly IPushNotificationPlatformService pushNotificationPlatformService;
+        private readonly IPageDialogService dialogService;
 
         private bool agreeToTermsAndConditions;
         private bool isContinueEnabled;
         private ValidatableObject<string> cardNumber = new ValidatableObject<string>();
 
-        public SignUpViewModel(INavigationService navigationService, IPermissionService permissionService, IUserProfileService profileService, IContentService contentService, IChatService chatService, IPushNotificationsService pushNotificationsService, IConnectivityService connectivityService, ICountryService countryService, ISessionService sessionService, IPushNotificationPlatformService pushNotificationPlatformService, IAnalytics analytics)
+        public SignUpViewModel(INavigationService navigationService, IPermissionService permissionService, IUserProfileService profileService, IContentService contentService, IChatService chatService, IPushNotificationsService pushNotificationsService, IConnectivityService connectivityService, ICountryService countryService, ISessionService sessionService, IPushNotificationPlatformService pushNotificationPlatformService, IPageDialogService dialogService, IAnalytics analytics)
             : base(navigationService, countryService, connectivityService, analytics)
         {
             this.profileService = profileService;
@@ -43,10 +45,10 @@ namespace BrasaBex.ViewModels
             this.connectivityService = connectivityService;
             this.sessionService = sessionService;
             this.pushNotificationPlatformService = pushNotificationPlatformService;
+            this.dialogService = dialogService;
 
-            // Can run only while IsContinueEnabled is true; IsValid changes make the command
-            // re-check.
-            SubmitCommand = new DelegateCommand(Submit, () => IsContinueEnabled).ObservesProperty(() => IsValid);
+            // Can run only while IsContinueEnabled is true; its changes make the command re-check.
+            SubmitCommand = new DelegateCommand(Submit, () => IsContinueEnabled).ObservesProperty(() => IsContinueEnabled);
             TermsAndConditionsCommand = new DelegateCommand(TermsAndConditions);
             ValidateCardNumberCommand = new DelegateCommand(() => { ValidateCardNumber(); });
             ApplyNowCommand = new DelegateCommand(ApplyNow);
@@ -110,8 +112,8 @@ namespace BrasaBex.ViewModels
         {
             try
             {
-                // Turned off for the whole request to stop a double submit; it comes back only
-                // when a field changes.
+                // Turned off for the whole request to stop a double submit; it comes back when a
+                // field changes or the request fails.
                 IsContinueEnabled = false;
                 IsBusy = true;
 
@@ -129,6 +131,8 @@ namespace BrasaBex.ViewModels
             catch (Exception ex)
             {
                 Log.Error("Unknown exception " + ex.Message, ex);
+                IsContinueEnabled = IsValid;
+                await dialogService.DisplayAlertAsync(Strings.Error, Utils.GetErrorMessage((ex as SessionException)?.ErrorStatus ?? SessionErrorStatus.Unkown), Strings.OK);
             }
             finally
             {

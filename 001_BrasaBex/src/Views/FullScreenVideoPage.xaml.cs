@@ -55,6 +55,7 @@ namespace BrasaBex.Views
             base.OnAppearing();
             player.MediaEnded += PlayerOnMediaEnded;
             player.Volume = 1.0;
+            polling = true;
             
             // Refreshes labels and slider once a second while playing; the timer stops after the
             // first tick that sees polling false, which OnDisappearing sets.
@@ -71,8 +72,8 @@ namespace BrasaBex.Views
 			            // 01:45; blank while Duration is unknown.
 			            timeLeftLabel.Text =
 				            player.Duration.HasValue ? (player.Duration.Value.Subtract(player.Position)).ToString(TimeFormat) : string.Empty;
-			            // Setting the slider here raises ValueChanged, which writes the same
-			            // position back to the player.
+			            // Setting the slider here raises ValueChanged, which leaves the player
+			            // alone when the value is its own position.
 			            positionSlider.Value = player.Position.TotalSeconds;
 		            }
 	            });
@@ -107,6 +108,8 @@ namespace BrasaBex.Views
         
         private void OnPositionSliderValueChanged(object sender, ValueChangedEventArgs e)
         {
+            if (e.NewValue == player.Position.TotalSeconds)
+                return;
             polling = false;
             player.Position = TimeSpan.FromSeconds(positionSlider.Value);
             positionLabel.Text = player.Position.ToString(TimeFormat);

@@ -63,9 +63,9 @@ namespace BrasaBex.Views
             Device.StartTimer(TimeSpan.FromMilliseconds(TitleAnimationStartTimer), () =>
             {
                 conciergeTitleLabel.FadeTo(1, TextAnimationDuration);
-                // Moves the title back up by the 50 added in SetAnimationInitialState, so it comes
-                // to rest at its layout position after 200 ms.
-                conciergeTitleLabel.TranslateTo(conciergeTitleLabel.TranslationX, conciergeTitleLabel.TranslationY - TextVerticalTranslation, TextAnimationDuration);
+                // Slides the title up from the 50 added in SetAnimationInitialState, so it comes to
+                // rest at its layout position after 200 ms, on every appearance.
+                conciergeTitleLabel.TranslateTo(conciergeTitleLabel.TranslationX, 0, TextAnimationDuration);
                 return false;
             });
 
@@ -74,7 +74,7 @@ namespace BrasaBex.Views
             Device.StartTimer(TimeSpan.FromMilliseconds(TextAnimationStartTimer), () =>
             {
                 descriptionLabel.FadeTo(1, TextAnimationDuration);
-                descriptionLabel.TranslateTo(descriptionLabel.TranslationX, descriptionLabel.TranslationY - TextVerticalTranslation, TextAnimationDuration);
+                descriptionLabel.TranslateTo(descriptionLabel.TranslationX, 0, TextAnimationDuration);
                 return false;
             });
         }

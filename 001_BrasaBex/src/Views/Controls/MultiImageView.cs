@@ -43,7 +43,7 @@ namespace BrasaBex.Views.Controls
                 // Restores the saved rotation number at startup so the same image index survives a
                 // restart until its expiry.
                 var cache = BlobCache.LocalMachine.GetObject<int>(ImageRotationNumberCacheKey);
-                cache.Subscribe(number => { ImageRotationNumber = number; });
+                cache.Subscribe(number => { ImageRotationNumber = number; }, ex => { });
             }
             catch (KeyNotFoundException)
             {

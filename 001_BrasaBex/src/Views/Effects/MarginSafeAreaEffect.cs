@@ -46,10 +46,11 @@ namespace BrasaBex.Views.Effects
             if (view == null || controller == null || Device.RuntimePlatform != Device.iOS)
                 return;
 
-            // The attached check covers only the bottom flag; when ApplyToTop is true a new effect
-            // is added on every change, even if one is already attached.
-            if (GetApplyToTop(bindable) || (GetApplyToBottom(bindable) && !controller.EffectIsAttached(EffectName)))
+            // Either flag asks for the effect, which is added only when the view has none yet.
+            if (GetApplyToTop(bindable) || GetApplyToBottom(bindable))
             {
+                if (view.Effects.Any(e => e is MarginSafeAreaEffect))
+                    return;
                 var effect = new MarginSafeAreaEffect();
                 view.Effects.Add(effect);
                 return;

@@ -39,8 +39,10 @@ namespace BrasaBex.Views.Effects
             if (view == null || controller == null || Device.RuntimePlatform != Device.iOS)
                 return;
 
-            if (GetApplyToTop(bindable) || (GetApplyToBottom(bindable) && !controller.EffectIsAttached(EffectName)))
+            if (GetApplyToTop(bindable) || GetApplyToBottom(bindable))
             {
+                if (view.Effects.Any(e => e is PaddingSafeAreaEffect))
+                    return;
                 var effect = new PaddingSafeAreaEffect();
                 view.Effects.Add(effect);
                 return;

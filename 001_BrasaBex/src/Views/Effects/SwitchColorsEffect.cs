@@ -34,10 +34,7 @@ namespace BrasaBex.Views.Effects
             return (Color)view.GetValue(BackgroundFalseColorProperty);
         }
 
-        /// <summary>
-        /// Takes a string, while the property is typed Color.
-        /// </summary>
-        public static void SetBackgroundFalseColor(BindableObject view, string color)
+        public static void SetBackgroundFalseColor(BindableObject view, Color color)
         {
             view.SetValue(BackgroundFalseColorProperty, color);
         }

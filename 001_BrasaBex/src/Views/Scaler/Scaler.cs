@@ -23,9 +23,9 @@ namespace BrasaBex.Views.Scaler
         private static double GetFontScalingFactor()
         {
             var screenArea = DesignSize.Width * DesignSize.Height;
-            // Scales by area, not width, so fonts grow with the square of a uniform size change: a
-            // 750x1624 device gives (750*1624)/(375*812) = 4, turning 10 into 40.
-            var fontScalingFactor = (DeviceSize.Width * DeviceSize.Height) / screenArea;
+            // The square root of the area ratio, so fonts grow as the layouts do: a 750x1624
+            // device gives sqrt((750*1624)/(375*812)) = 2, turning 10 into 20.
+            var fontScalingFactor = System.Math.Sqrt((DeviceSize.Width * DeviceSize.Height) / screenArea);
             return fontScalingFactor;
         }
 
