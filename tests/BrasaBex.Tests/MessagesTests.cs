@@ -146,6 +146,19 @@ namespace BrasaBex.Tests
             Assert.Contains("label: 14 new notifications", screen);
         }
 
+        // Job 8: a refresh that fails offline ends its loading, so one back online leaves no busy
+        // indicator behind.
+        [Fact]
+        public void ARefreshThatFailsOfflineLeavesNoLoadingBehind()
+        {
+            using var app = AppDriver.StartSignedUp();
+            app.Do("tab Messages", "offline", "tab Menu", "tab Messages");
+
+            var screen = app.Do("wait 6", "online", "tab Menu", "tab Messages");
+            Assert.Contains("label: 14 new notifications", screen);
+            Assert.DoesNotContain("\nbusy", screen);
+        }
+
         // Job 8: the chat button opens the conversation and resets the chat count, on the server
         // too.
         [Fact]

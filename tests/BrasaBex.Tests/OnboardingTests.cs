@@ -84,12 +84,14 @@ namespace BrasaBex.Tests
             using var app = AppDriver.Start();
             DeviceState.Update(state => state.NotificationsEnabled = true);
 
-            // With notifications on, sign-up opens the session; the refusal is only logged: no message, and Continue stays off until a field changes.
-            var screen = app.SignUp(phone: "12345");
+            // With notifications on, sign-up opens the session; the refusal is shown, and Continue
+            // can be tapped again.
+            Assert.Contains("alert: Error: Please enter your mobile phone number [OK]", app.SignUp(phone: "12345"));
+            var screen = app.Do("answer OK");
             Assert.Contains("title: Get started", screen);
-            Assert.Contains("button: Continue (disabled)", screen);
+            Assert.Contains("button: Continue", screen);
+            Assert.DoesNotContain("Continue (disabled)", screen);
             Assert.DoesNotContain("tabs:", screen);
-            Assert.DoesNotContain("Unsupported or invalid phone number", screen);
             Assert.True(app.Resolve<IUserProfileService>().HasUserDetails());
             Assert.Null(CachedSession(app));
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reactive.Linq;
@@ -41,6 +42,22 @@ namespace BrasaBex.Tests
             {
                 var atStart = sessions.Bodies.Single(b => (string)b["Source"] == "AppStart");
                 Assert.Equal("tok-1", (string)atStart["PnsToken"]);
+
+                // A new token whose session can't be opened is logged.
+                again.Do("offline");
+                var errors = new StringWriter();
+                var standardError = Console.Error;
+                Console.SetError(errors);
+                try
+                {
+                    again.Do("token tok-2", "wait 5");
+                }
+                finally
+                {
+                    Console.SetError(standardError);
+                }
+
+                Assert.Contains("[Crashes] BrasaBex.Services.SessionException", errors.ToString());
             }
         }
 
