@@ -29,7 +29,6 @@ namespace BrasaBex.Droid.Effects
             // Inflated with the application context, so the app theme applies instead of the
             // activity theme.
             LayoutInflater layoutInflater = (LayoutInflater)Android.App.Application.Context.GetSystemService(Context.LayoutInflaterService);
-            Context context = Android.App.Application.Context;
 
             activityIndicatorView = layoutInflater.Inflate(Resource.Layout.activityIndicator, null);
             // Assumes the shared effect is among the element's effects; without it this line
@@ -61,7 +60,7 @@ namespace BrasaBex.Droid.Effects
             // Added as the last child of the root view so it is drawn over all other content.
             if (visible)
             {
-                ((Container.RootView as ViewGroup)!)?.AddView(activityIndicatorView);
+                (Container.RootView as ViewGroup)?.AddView(activityIndicatorView);
             }
             else
             {

@@ -90,7 +90,7 @@ namespace BrasaBex.Droid.Effects
         private void UpdateGradient()
         {
             // ImageViews get the gradient as a foreground over the image, always top to bottom.
-            if (Control is ImageView iv)
+            if (Control is ImageView)
             {
                 UpdateImageViewGradient();
                 return;
@@ -111,9 +111,7 @@ namespace BrasaBex.Droid.Effects
             {
                 int[] colors = colorList.Select(color => (int)color.ToAndroid()).ToArray();
 
-                var orient = Orientation.TopBottom;
-
-                GradientDrawable gradient = new GradientDrawable(orient, colors);
+                GradientDrawable gradient = new GradientDrawable(Orientation.TopBottom, colors);
                 var corner = BrasaBex.Views.Effects.GradientEffect.GetRadius(Element);
                 
                 // This radius is passed as raw pixels, unlike the dp conversion in the ViewGroup

@@ -53,10 +53,10 @@ namespace BrasaBex.Droid.Effects
 
                 // The upper bound is the current size; in px units ApplyDimension returns the
                 // value unchanged.
-                float minTextSize = ConvertSpToPixels(textView.TextSize, textView.Context);
+                float maxTextSize = ConvertSpToPixels(textView.TextSize, textView.Context);
                 // The lower bound starts at 1px, so the size found is never below that.
-                float maxTextSize = 1;
-                float newTextSize = maxTextSize;
+                float minTextSize = 1;
+                float newTextSize = minTextSize;
 
                 // A copy of the paint, so trial sizes do not change the view until the end.
                 var paint = new Paint(textView.Paint);
@@ -70,20 +70,20 @@ namespace BrasaBex.Droid.Effects
 
                 // Halves the gap until it is within 0.5px; each size that overflows becomes the
                 // new upper bound.
-                while (minTextSize - maxTextSize > threshold)
+                while (maxTextSize - minTextSize > threshold)
                 {
-                    newTextSize = (minTextSize + maxTextSize) / 2;
+                    newTextSize = (maxTextSize + minTextSize) / 2;
                     paint.TextSize = newTextSize;
                     paint.GetTextBounds(textView.Text, 0, textView.Text.Length, textBounds);
                     if (paint.MeasureText(textView.Text) >= (float)textView.Width || textBounds.Height() >= (float)textView.Height)
-                        minTextSize = newTextSize;
-                    else
                         maxTextSize = newTextSize;
+                    else
+                        minTextSize = newTextSize;
                 }
 
                 // Uses the largest size known to fit. This causes another layout, in which the text
                 // fits and the size is kept.
-                textView.SetTextSize(ComplexUnitType.Px, maxTextSize);
+                textView.SetTextSize(ComplexUnitType.Px, minTextSize);
             }
 
             static float ConvertSpToPixels(float sp, Context context)

@@ -128,8 +128,7 @@ namespace BrasaBex.Droid.PushNotification
                 connection.DoInput = true;
                 connection.Connect();
                 using var stream = connection.InputStream;
-                Bitmap bitmap = await BitmapFactory.DecodeStreamAsync(stream);
-                return bitmap;
+                return await BitmapFactory.DecodeStreamAsync(stream);
             }
             catch (IOException e)
             {

@@ -47,12 +47,12 @@ namespace BrasaBex.Droid.PushNotification
                 StatusBarNotification[] notifications = notificationManager.GetActiveNotifications();
                 if(notifications.Any())
                 {
-                    var filteredWithGroup = notifications.Where(n =>
+                    var notificationsWithTag = notifications.Where(n =>
                     {
                         return n.Tag == id;
                     });
 
-                    foreach(var n in filteredWithGroup)
+                    foreach(var n in notificationsWithTag)
                     {
                         notificationManager.Cancel(id, n.Id);
                     }

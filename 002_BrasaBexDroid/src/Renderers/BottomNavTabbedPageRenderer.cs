@@ -89,12 +89,11 @@ namespace BrasaBex.Droid.Renderers
         {
             var views = GetAllChildViews(ViewGroup);
 
-            // Holds the display density, not a view; it converts dp to px.
-            var labelTextView = Resources.DisplayMetrics.Density;
+            var density = Resources.DisplayMetrics.Density;
             var marginInDp = 9;
             // Adding 0.5 before truncating rounds to nearest: 9 dp at density 2.625 gives 23.625 +
             // 0.5, which truncates to 24 px.
-            var marginInPx = (int)((marginInDp * labelTextView) + 0.5f);
+            var marginInPx = (int)((marginInDp * density) + 0.5f);
 
             foreach (var view in views)
             {

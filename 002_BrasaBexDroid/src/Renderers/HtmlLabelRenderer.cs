@@ -129,7 +129,7 @@ namespace BrasaBex.Droid.Renderers
             int start = strBuilder.GetSpanStart(span);
             int end = strBuilder.GetSpanEnd(span);
             SpanTypes flags = strBuilder.GetSpanFlags(span);
-            var clickable = new MyClickableSpan(span);
+            var clickable = new LinkClickableSpan(span);
             // The clickable span takes the URL span's exact range and flags, then the URL span is
             // dropped so only one handler reacts.
             strBuilder.SetSpan(clickable, start, end, flags);
@@ -137,11 +137,11 @@ namespace BrasaBex.Droid.Renderers
             strBuilder.RemoveSpan(span);
         }
 
-        private class MyClickableSpan : ClickableSpan
+        private class LinkClickableSpan : ClickableSpan
         {
             private readonly URLSpan _span;
 
-            public MyClickableSpan(URLSpan span)
+            public LinkClickableSpan(URLSpan span)
             {
                 _span = span;
             }

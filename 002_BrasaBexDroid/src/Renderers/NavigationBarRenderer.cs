@@ -62,12 +62,12 @@ namespace BrasaBex.Droid.Renderers
                 var navigationPage = this.Element as NavigationBarPage;
                 if (navigationPage != null)
                 {
-                    var fonts = navigationPage.TitleFontFamily;
+                    var fontFamily = navigationPage.TitleFontFamily;
                     // A family such as "x.ttf#Name" is cut to "x.ttf", the asset path
                     // CreateFromAsset expects; a value without '#' is used as is.
-                    fonts = fonts.Contains("#") ? fonts.Split('#').First() : fonts;
+                    fontFamily = fontFamily.Contains("#") ? fontFamily.Split('#').First() : fontFamily;
                     titleTextView = (TextView)e.Child;
-                    var typeface = Typeface.CreateFromAsset(context.ApplicationContext.Assets, fonts);
+                    var typeface = Typeface.CreateFromAsset(context.ApplicationContext.Assets, fontFamily);
                     titleTextView.Typeface = typeface;
                     // Unsubscribed after the first TextView, so only the title gets the font and
                     // later toolbar children are left alone.

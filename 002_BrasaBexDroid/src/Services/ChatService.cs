@@ -151,9 +151,9 @@ namespace BrasaBex.Droid.Services
 
         private class InitLivePersonCallback : Java.Lang.Object, IInitLivePersonCallBack
         {
-            public void OnInitFailed(Java.Lang.Exception p0)
+            public void OnInitFailed(Java.Lang.Exception exception)
             {
-                Common.Log.Error(p0);
+                Common.Log.Error(exception);
             }
 
             public void OnInitSucceed()
