@@ -1,77 +1,32 @@
-namespace BrasaBex.Views {
-    public partial class NotificationCenterPage : global::BrasaBex.Views.BaseHomePage {
+using System.Windows.Input;
+using Xamarin.Forms;
 
-        private sealed partial class ac {
-            internal object[] parentValues;
+namespace BrasaBex.Views
+{
+    public partial class NotificationCenterPage : BaseHomePage
+    {
+        public static readonly BindableProperty RefreshCommandProperty =
+            BindableProperty.Create(nameof(RefreshCommand), typeof(ICommand), typeof(NotificationCenterPage));
 
-            /// <summary>
-            /// Builds one list header row: chat button on top, then a row with the section title on
-            /// the left and the new-notification counter on the right.
-            /// </summary>
-            internal object LoadDataTemplate() {
-                // Bindings below use the page as source, because inside the list template the
-                // row's own BindingContext is the list item, not the page's view model.
-                var page = FindByName("thisPage");
+        public ICommand RefreshCommand
+        {
+            get => GetValue(RefreshCommandProperty) as ICommand;
+            set => SetValue(RefreshCommandProperty, value);
+        }
 
-                var pview = new global::Xamarin.Forms.ViewCell {Height = 120d};
+        public NotificationCenterPage()
+        {
+            InitializeComponent();
+            // Hides the bar only when hosted in a NavigationPage.
+            NavigationPage.SetHasNavigationBar(this, false);
+        }
 
-                var parentView1 = new global::Xamarin.Forms.StackLayout {Padding = new global::Xamarin.Forms.Thickness(20.0, 0.0, 20.0, 5.0), BackgroundColor = global::Xamarin.Forms.Color.Black, Spacing = 0.0, VerticalOptions = global::Xamarin.Forms.LayoutOptions.FillAndExpand};
-
-                var parentView2 = new global::Xamarin.Forms.Button {HeightRequest = 55d, HorizontalOptions = global::Xamarin.Forms.LayoutOptions.FillAndExpand, Style = (global::Xamarin.Forms.Style)FindResource("ChatButton"), VerticalOptions = global::Xamarin.Forms.LayoutOptions.StartAndExpand};
-                parentView2.SetBinding(global::Xamarin.Forms.Button.CommandProperty, new global::Xamarin.Forms.Binding("BindingContext.StartChatCommand", source: page));
-                parentView2.SetBinding(global::Xamarin.Forms.Button.TextProperty, new global::Xamarin.Forms.Binding("BindingContext.OpenChatButtonTitle", source: page));
-                parentView1.Children.Add(parentView2);
-
-                // SpaceBetween pushes the title and counter to opposite ends; AlignItems End lines
-                // up their bottoms.
-                var parentView3 = new global::Xamarin.Forms.FlexLayout {Margin = new global::Xamarin.Forms.Thickness(0.0, 30.0, 0.0, 0.0), AlignItems = global::Xamarin.Forms.FlexAlignItems.End, Direction = global::Xamarin.Forms.FlexDirection.Row, JustifyContent = global::Xamarin.Forms.FlexJustify.SpaceBetween};
-
-                var parentView4 = new global::Xamarin.Forms.Label {Style = (global::Xamarin.Forms.Style)FindResource("MenuItem"), Text = global::BrasaBex.Common.Strings.ConciergeDesk_ListHeader, VerticalOptions = global::Xamarin.Forms.LayoutOptions.EndAndExpand};
-                parentView3.Children.Add(parentView4);
-
-                var parentView5 = new global::Xamarin.Forms.Label {Margin = new global::Xamarin.Forms.Thickness(0.0, 0.0, 0.0, 3.0)};
-                // Counter is hidden whenever NotificationsCount converts to false through
-                // "IsNotZero", so a zero count shows no badge.
-                parentView5.SetBinding(global::Xamarin.Forms.VisualElement.IsVisibleProperty, new global::Xamarin.Forms.Binding("BindingContext.NotificationsCount", converter: (global::Xamarin.Forms.IValueConverter)FindResource("IsNotZero"), source: page));
-                parentView5.Style = (global::Xamarin.Forms.Style)FindResource("NewNotificationCounter");
-                parentView5.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding("BindingContext.NewNotificationsTitle", source: page));
-                parentView5.VerticalOptions = global::Xamarin.Forms.LayoutOptions.EndAndExpand;
-                parentView3.Children.Add(parentView5);
-
-                parentView1.Children.Add(parentView3);
-                pview.View = parentView1;
-
-                return pview;
-            }
-
-            private object FindByName(string name) {
-                // Searches the parent chain in order and returns the first name scope match; null
-                // if no parent has one, which leaves the bindings with a null source.
-                foreach (var parent in parentValues) {
-                    if (parent is global::Xamarin.Forms.BindableObject bindable) {
-                        var scope = global::Xamarin.Forms.Internals.NameScope.GetNameScope(bindable);
-                        var found = scope?.FindByName(name);
-                        if (found != null)
-                            return found;
-                    }
-                }
-                return null;
-            }
-
-            /// <summary>
-            /// Parent resources win over application resources; a missing key yields null, so the
-            /// Style casts give a null style rather than throwing.
-            /// </summary>
-            private object FindResource(string key) {
-                foreach (var parent in parentValues) {
-                    if (parent is global::Xamarin.Forms.VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out var value))
-                        return value;
-                }
-                var application = global::Xamarin.Forms.Application.Current;
-                if (application != null && application.Resources != null && application.Resources.TryGetValue(key, out var appValue))
-                    return appValue;
-                return null;
-            }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            // Runs on every appearance, including returning from another page; null-conditional
+            // skips the refresh when no command is bound.
+            RefreshCommand?.Execute(null);
         }
     }
 }

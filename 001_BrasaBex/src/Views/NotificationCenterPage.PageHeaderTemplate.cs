@@ -10,7 +10,7 @@ using Xamarin.Forms.Xaml;
 namespace BrasaBex.Views
 {
     /// <summary>
-    /// NotificationCenterPage.xaml
+    /// Page header of the notifications list: the Concierge heading, its icon and the body text.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationCenterPage : BaseHomePage

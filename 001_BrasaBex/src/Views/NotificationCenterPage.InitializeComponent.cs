@@ -22,7 +22,7 @@ namespace BrasaBex.Views
     {
         private NotificationCenterPage thisPage;
 
-        private object LoadStickyHeaderTemplate() => new ac { parentValues = new object[] { this } }.LoadDataTemplate();
+        private object LoadStickyHeaderTemplate() => new StickyHeaderTemplate { parents = new object[] { this } }.LoadDataTemplate();
 
         /// <summary>
         /// Indexer lookup on the application-wide dictionary, so a missing key throws instead of
