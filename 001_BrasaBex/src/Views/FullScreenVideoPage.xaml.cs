@@ -38,8 +38,7 @@ namespace BrasaBex.Views
 
         private void OnSliderDragCompleted(object sender, EventArgs e)
         {
-            TimeSpan is_Ultra_Wide_CheckedTimeSpanPosition = TimeSpan.FromSeconds(positionSlider.Value);
-            player.Position = (is_Ultra_Wide_CheckedTimeSpanPosition);
+            player.Position = TimeSpan.FromSeconds(positionSlider.Value);
         }
 
         private void OnToggleMute(object sender, EventArgs e)

@@ -32,9 +32,9 @@ namespace BrasaBex.Views
             try
             {
                 // View models implementing IConfirmNavigateBack can refuse the return to root.
-                if (CurrentViewModel is IConfirmNavigateBack viewModelWthFlag)
+                if (CurrentViewModel is IConfirmNavigateBack confirmingViewModel)
                 {
-                    if (await viewModelWthFlag.CanGoBack())
+                    if (await confirmingViewModel.CanGoBack())
                     {
                         await CurrentViewModel?.NavigateBackToRootAsync();
                     }
@@ -73,20 +73,20 @@ namespace BrasaBex.Views
 
         protected override void OnCurrentPageChanged()
         {
-            Page currentNavigationPage = (CurrentPage as NavigationBarPage).RootPage;
+            Page currentRootPage = (CurrentPage as NavigationBarPage).RootPage;
 
             ICurrentPageService service = App.Resolve<ICurrentPageService>();
             if (service != null)
             {
-                if (currentNavigationPage is HomePage)
+                if (currentRootPage is HomePage)
                 {
                     service.SetCurrentPage(CurrentPageDescription.Home);
                 }
-                else if (currentNavigationPage is NotificationCenterPage)
+                else if (currentRootPage is NotificationCenterPage)
                 {
                     service.SetCurrentPage(CurrentPageDescription.NotificationCenter);
                 }
-                else if (currentNavigationPage is SettingsPage)
+                else if (currentRootPage is SettingsPage)
                 {
                     service.SetCurrentPage(CurrentPageDescription.Settings);
                 }

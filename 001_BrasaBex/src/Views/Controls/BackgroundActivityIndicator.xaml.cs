@@ -43,20 +43,20 @@ namespace BrasaBex.Views.Controls
 				{
 					case true:
 
-						var backgroundLoadingGrid = (BackgroundActivityIndicator)bindable;
+						var showingIndicator = (BackgroundActivityIndicator)bindable;
 						// Slides up to its laid-out position over 300 ms. The control starts
 						// offset by its own 40-unit height, so it stays out of view until first
 						// shown.
-						backgroundLoadingGrid.BackgroundLoadingGrid.TranslateTo(0, 0, 300, Easing.CubicInOut);
+						showingIndicator.BackgroundLoadingGrid.TranslateTo(0, 0, 300, Easing.CubicInOut);
 
 						break;
 
 					case false:
 
-						var gridBackgroundLoadingGrid = (BackgroundActivityIndicator)bindable;
+						var hidingIndicator = (BackgroundActivityIndicator)bindable;
 						// Offsetting by 40, equal to HeightRequest, moves it fully below its
 						// bottom-aligned slot again.
-						gridBackgroundLoadingGrid.BackgroundLoadingGrid.TranslateTo(0, 40, 300, Easing.CubicInOut);
+						hidingIndicator.BackgroundLoadingGrid.TranslateTo(0, 40, 300, Easing.CubicInOut);
 
 						break;
 				}

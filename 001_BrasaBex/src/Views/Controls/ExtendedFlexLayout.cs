@@ -30,13 +30,13 @@ namespace BrasaBex.Views.Controls
         static void OnItemsSourceChanged(BindableObject bindable, object oldVal, object newVal)
         {
             var newValue = newVal as IEnumerable;
-            var obj = (ExtendedFlexLayout)bindable;
-            obj.Children.Clear();
+            var layout = (ExtendedFlexLayout)bindable;
+            layout.Children.Clear();
 
             if (newValue != null)
                 foreach (var item in newValue)
                 {
-                    obj.Children.Add(obj.CreateChildView(item));
+                    layout.Children.Add(layout.CreateChildView(item));
                 }
         }
 

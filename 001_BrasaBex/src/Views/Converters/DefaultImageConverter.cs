@@ -12,8 +12,8 @@ namespace BrasaBex.Views.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // A null or non-int value throws here.
-            var food = (int)value;
-            return new FileImageSource { File = $"default{food}.jpg" };
+            var categoryId = (int)value;
+            return new FileImageSource { File = $"default{categoryId}.jpg" };
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

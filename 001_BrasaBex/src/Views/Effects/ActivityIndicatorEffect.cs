@@ -11,7 +11,7 @@ namespace BrasaBex.Views.Effects
 
         public Color BackgroundColor { get; set; } = Color.Transparent;
 
-        public ActivityIndicatorEffect() : base("BrasaBex.ActivityIndicatorEffect")
+        public ActivityIndicatorEffect() : base(EffectName)
         {
         }
     }

@@ -30,7 +30,7 @@ namespace BrasaBex.Views.Effects
 
         public const string EffectName = "BrasaBex.GradientEffect";
 
-        public GradientEffect() : base("BrasaBex.GradientEffect")
+        public GradientEffect() : base(EffectName)
         {
         }
 

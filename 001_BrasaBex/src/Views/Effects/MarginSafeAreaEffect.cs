@@ -18,7 +18,7 @@ namespace BrasaBex.Views.Effects
 
         public const string EffectName = "BrasaBex.MarginSafeAreaEffect";
 
-        public MarginSafeAreaEffect() : base("BrasaBex.MarginSafeAreaEffect")
+        public MarginSafeAreaEffect() : base(EffectName)
         {
         }
 

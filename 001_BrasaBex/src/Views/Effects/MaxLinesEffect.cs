@@ -20,7 +20,7 @@ namespace BrasaBex.Views.Effects
         public static void SetMaxLines(BindableObject bindable, int maxLines) =>
          bindable.SetValue(MaxLinesProperty, maxLines);
 
-        public MaxLinesEffect() : base("BrasaBex.MaxLinesEffect")
+        public MaxLinesEffect() : base(EffectId)
         {
         }
 

@@ -15,7 +15,7 @@ namespace BrasaBex.Views.Effects
 
         public const string EffectName = "BrasaBex.PaddingSafeAreaEffect";
 
-        public PaddingSafeAreaEffect() : base("BrasaBex.PaddingSafeAreaEffect")
+        public PaddingSafeAreaEffect() : base(EffectName)
         {
         }
 

@@ -20,8 +20,8 @@ namespace BrasaBex.Views.Effects
         public static double GetCornerRadius(BindableObject bindable) =>
             (double)bindable.GetValue(CornerRadiusProperty);
 
-        public static void SetCornerRadius(BindableObject bindable, double parameter) =>
-            bindable.SetValue(CornerRadiusProperty, parameter);
+        public static void SetCornerRadius(BindableObject bindable, double cornerRadius) =>
+            bindable.SetValue(CornerRadiusProperty, cornerRadius);
 
         static void CornerRadiusPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
@@ -39,7 +39,7 @@ namespace BrasaBex.Views.Effects
             }
         }
 
-        public RoundedCornersEffect() : base("BrasaBex.RoundedCornerEffect")
+        public RoundedCornersEffect() : base(EFFECT_ID)
         {
         }
     }

@@ -10,7 +10,7 @@ namespace BrasaBex.Views.Effects
         public const string EffectId = "BrasaBex.SizeFontToFitEffect";
         public const string EffectExportName = "SizeFontToFitEffect";
 
-        public SizeFontToFitEffect() : base("BrasaBex.SizeFontToFitEffect")
+        public SizeFontToFitEffect() : base(EffectId)
         {
         }
     }

@@ -31,10 +31,10 @@ namespace BrasaBex.Views.Effects
         public static float GetLetterSpacing(BindableObject bindable) =>
           (float)bindable.GetValue(LetterSpacingProperty);
 
-        public static void SetLetterSpacing(BindableObject bindable, float padding) =>
-              bindable.SetValue(LetterSpacingProperty, padding);
+        public static void SetLetterSpacing(BindableObject bindable, float letterSpacing) =>
+              bindable.SetValue(LetterSpacingProperty, letterSpacing);
 
-        public TextAttributesEffect() : base("BrasaBex.TextAttributesEffect")
+        public TextAttributesEffect() : base(EFFECT_ID)
         {
         }
 

@@ -9,7 +9,7 @@ namespace BrasaBex.Views.Effects
     {
         public const string EffectName = "BrasaBex.UnderlineEffect";
 
-        public UnderlineEffect() : base("BrasaBex.UnderlineEffect")
+        public UnderlineEffect() : base(EffectName)
         {
         }
     }

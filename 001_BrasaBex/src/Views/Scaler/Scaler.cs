@@ -22,11 +22,10 @@ namespace BrasaBex.Views.Scaler
 
         private static double GetFontScalingFactor()
         {
-            var screenArea = DesignSize.Width * DesignSize.Height;
+            var designArea = DesignSize.Width * DesignSize.Height;
             // The square root of the area ratio, so fonts grow as the layouts do: a 750x1624
             // device gives sqrt((750*1624)/(375*812)) = 2, turning 10 into 20.
-            var fontScalingFactor = System.Math.Sqrt((DeviceSize.Width * DeviceSize.Height) / screenArea);
-            return fontScalingFactor;
+            return System.Math.Sqrt((DeviceSize.Width * DeviceSize.Height) / designArea);
         }
 
         // Scaling methods
