@@ -70,9 +70,9 @@ namespace BrasaBex.ViewModels
                     contentService.NextCategories(parent).Subscribe(RefreshCategoriesContent, OnContentRefreshError);
                 }
 
-                // Use the parameters title to maintain a TrackingName of the navigation
-                var trackingName = parameters["TrackingBreadcrumb"] as string;
-                UpdateTrackingNameWithBreadcrumbs(new[] { trackingName, parent.Title});
+                // Extends the previous page's breadcrumb with this category's title.
+                var previousBreadcrumb = parameters["TrackingBreadcrumb"] as string;
+                UpdateTrackingNameWithBreadcrumbs(new[] { previousBreadcrumb, parent.Title});
                 TrackScreen(("Title", parent.Title), ("CategoryId", parent.Id));
             }
         }
@@ -100,7 +100,7 @@ namespace BrasaBex.ViewModels
         {
             // Falls back to 1440 minutes, one day, when no setting is stored; a stored value must
             // be a boxed double for the cast to succeed.
-            return (double)(settingsService.Get("TimeToChangeImage") ?? 1440.0);
+            return (double)(settingsService.Get(Settings.TimeToChangeImage) ?? 1440.0);
         }
     }
 }

@@ -217,7 +217,7 @@ namespace BrasaBex.ViewModels
 
 			content = parameters[Keys.ContentItem] as ContentItem;
 			Category category = parameters[Keys.Category] as Category;
-			string analyticsTrackingBreadcrump = parameters["TrackingBreadcrumb"] as string;
+			string previousBreadcrumb = parameters["TrackingBreadcrumb"] as string;
 
 			// Without a ContentItem the page stays empty and no screen view is tracked.
 			if (content == null)
@@ -236,7 +236,7 @@ namespace BrasaBex.ViewModels
 			analyticsPageName = !String.IsNullOrEmpty(content.DetailView?.Title) ? content.DetailView.Title :
 				!String.IsNullOrEmpty(content.ListView?.Title) ? content.ListView.Title : content.Id.ToString();
 
-			UpdateTrackingNameWithBreadcrumbs(analyticsTrackingBreadcrump, analyticsPageName);
+			UpdateTrackingNameWithBreadcrumbs(previousBreadcrumb, analyticsPageName);
 
 			TrackScreen(AnalyticsParameters());
 		}

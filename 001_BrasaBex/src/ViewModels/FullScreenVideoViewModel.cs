@@ -18,7 +18,7 @@ namespace BrasaBex.ViewModels
 		private string videoUrl;
 		private bool displayVideoControls;
 		private double volume = 1;
-		private CancellationTokenSource cancelDisplayVideoControlsTimer;
+		private CancellationTokenSource displayVideoControlsTimerCancellation;
 		private ICommand toggleDisplayControlsCommand;
 		private ICommand closeVideoCommand;
 
@@ -32,7 +32,7 @@ namespace BrasaBex.ViewModels
 			this.orientationService = orientationService;
 			this.eventAggregator = eventAggregator;
 
-			cancelDisplayVideoControlsTimer = new CancellationTokenSource();
+			displayVideoControlsTimerCancellation = new CancellationTokenSource();
 			ToggleDisplayControlsCommand = new Command(ToggleDisplayControls);
 			CloseVideoCommand = new Command(CloseVideo);
 
@@ -106,18 +106,18 @@ namespace BrasaBex.ViewModels
 
 		private void CancelDisplayVideoControlsTimer()
 		{
-			if (cancelDisplayVideoControlsTimer != null)
+			if (displayVideoControlsTimerCancellation != null)
 			{
 				// The source is swapped before the old one is cancelled. A timer that has already
 				// captured the old token sees it cancelled, while a new timer gets a fresh token.
-				var cancellation = Interlocked.Exchange(ref cancelDisplayVideoControlsTimer, new CancellationTokenSource());
+				var cancellation = Interlocked.Exchange(ref displayVideoControlsTimerCancellation, new CancellationTokenSource());
 				cancellation.Cancel();
 			}
 		}
 
 		private void StartDisplayVideoControlsTimer()
 		{
-			var cancellation = cancelDisplayVideoControlsTimer;
+			var cancellation = displayVideoControlsTimerCancellation;
 			// Controls are hidden once, 5 seconds after being shown, unless they are toggled again
 			// first. Returning false stops the timer from repeating.
 			Device.StartTimer(TimeSpan.FromSeconds(5), () =>

@@ -70,8 +70,8 @@ namespace BrasaBex.ViewModels
             this.appBadgeService = appBadgeService;
             this.xamarinEssentials = xamarinEssentials;
 
-            StartChatCommand = new AsyncCommand((Func<Task>)OpenChat);
-            LoadMoreNotificationsCommand = new AsyncCommand((Func<Task>)LoadMoreNotifications, () => hasNextPage);
+            StartChatCommand = new AsyncCommand(OpenChat);
+            LoadMoreNotificationsCommand = new AsyncCommand(LoadMoreNotifications, () => hasNextPage);
             OpenChatButtonTitle = Strings.OpenLiveChat;
             RefreshContentCommand = TemporaryEmptyStateCommand = new Prism.Commands.DelegateCommand(RefreshContent);
 
@@ -176,7 +176,7 @@ namespace BrasaBex.ViewModels
 
         private async Task OpenChat()
         {
-            using (var tracker = new Busy(this))
+            using (new Busy(this))
             {
                 var unreadNotifications = await notificationService.GetCachedUnreadNotificationsStatus();
                 UpdateInAppBadge(unreadNotifications.OffersCount);
@@ -245,10 +245,10 @@ namespace BrasaBex.ViewModels
             // The whole list is replaced, so a loaded page takes the place of the earlier items
             // rather than adding to them.
             NotificationsCount = updatedNotifications.Notifications.Count;
-            var notificationGroupNotifications = new NotificationsGroupViewModel();
+            var notificationGroup = new NotificationsGroupViewModel();
             foreach (var n in updatedNotifications.Notifications)
             {
-                notificationGroupNotifications.Add(new NotificationItemViewModel
+                notificationGroup.Add(new NotificationItemViewModel
                 {
                     Id = n.NotificationId,
                     IsUnread = !n.Viewed,
@@ -256,12 +256,11 @@ namespace BrasaBex.ViewModels
                     Text = n.Summary,
                     Posted = n.SentUtc,
                     Image = n.ThumbnailUrl,
-                    OnViewClickedCommand = new AsyncCommand<NotificationItemViewModel>((Func<NotificationItemViewModel, Task>)ViewNotification),
-                    OnClearClickedCommand = new AsyncCommand<NotificationItemViewModel>((Func<NotificationItemViewModel, Task>)ClearNotification),
+                    OnViewClickedCommand = new AsyncCommand<NotificationItemViewModel>(ViewNotification),
+                    OnClearClickedCommand = new AsyncCommand<NotificationItemViewModel>(ClearNotification),
                 });
             }
-            var notificationGroupCollection = new System.Collections.ObjectModel.ObservableCollection<NotificationsGroupViewModel> { notificationGroupNotifications };
-            Notifications = notificationGroupCollection;
+            Notifications = new System.Collections.ObjectModel.ObservableCollection<NotificationsGroupViewModel> { notificationGroup };
             // A null continuation token means there is no next page, and that turns off the
             // load-more command.
             hasNextPage = updatedNotifications.Continuation != null;
@@ -286,7 +285,7 @@ namespace BrasaBex.ViewModels
 
         private async Task ClearNotification(NotificationItemViewModel notification)
         {
-            using (var tracker = new Busy(this))
+            using (new Busy(this))
             {
                 // The local cache and the view are only changed after the server confirms the
                 // removal.
@@ -370,8 +369,8 @@ namespace BrasaBex.ViewModels
 
         private void SetNotificationsTitle(int count)
         {
-            var key = count == 1 ? Strings.NewNotification : Strings.NewNotifications;
-            NewNotificationsTitle = string.Format(key, count);
+            var format = count == 1 ? Strings.NewNotification : Strings.NewNotifications;
+            NewNotificationsTitle = string.Format(format, count);
         }
 
         private async Task UpdateNewNotificationsCountLocally()

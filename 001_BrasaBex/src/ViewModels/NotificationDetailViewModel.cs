@@ -35,7 +35,7 @@ namespace BrasaBex.ViewModels
             CloseCommand = new AsyncCommand(Close);
             OpenInternalLinkCommand = new AsyncCommand<string>(OpenDeeplink);
 
-            // Screen tracking is not automatic here, so this page must report its own analytics.
+            // Turns off automatic screen tracking; no screen view is sent for this page.
             HasManualAnalyticsTracking = true;
 
             this.chatService = chatService;

@@ -29,7 +29,7 @@ namespace BrasaBex.ViewModels
         private readonly IXamarinEssentialsWrapper xamarinEssentials;
         private readonly IProfileSettingsService profileSettingsService;
         private readonly IPermissionService permissionService;
-        private IDisposable notificationsSettingsObservable;
+        private IDisposable notificationsSettingsSubscription;
         private bool wasReset;
 
         private bool isLeavingPage;
@@ -111,7 +111,7 @@ namespace BrasaBex.ViewModels
                 var previousBreadcrumb = parameters["TrackingBreadcrumb"] as string;
 
                 // Kept so it can be disposed in OnNavigatedFrom.
-                notificationsSettingsObservable = profileSettingsService.GetSettings()
+                notificationsSettingsSubscription = profileSettingsService.GetSettings()
                                                                         .Subscribe(OnFetchSettings, OnFetchSettingsError);
 
                 var permissionStatus = await permissionService.GetNotificationPermissionStatus();
@@ -158,7 +158,7 @@ namespace BrasaBex.ViewModels
 
             // The subscription is made in OnNavigatingTo; leaving without it having run would
             // throw here.
-            notificationsSettingsObservable.Dispose();
+            notificationsSettingsSubscription.Dispose();
 
             if (!wasReset)
             {
@@ -228,13 +228,13 @@ namespace BrasaBex.ViewModels
 
         private string GetEnvironmentLabel()
         {
-            string[] nonDisplayLabels = new string[] { "DEV", "STG" };
+            string[] displayedLabels = new string[] { "DEV", "STG" };
             // Only DEV and STG show a prefix in the version text; with this value the label is
             // always empty.
-            string envirLabel = "pro".ToUpper(); ;
-            if (nonDisplayLabels.Contains(envirLabel))
+            string environmentLabel = "pro".ToUpper();
+            if (displayedLabels.Contains(environmentLabel))
             {
-                return $"{envirLabel} ";
+                return $"{environmentLabel} ";
             }
 
             return string.Empty;

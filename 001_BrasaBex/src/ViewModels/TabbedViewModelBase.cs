@@ -34,9 +34,9 @@ namespace BrasaBex.ViewModels
                 {
                     // A screen is tracked only on a switch from inactive to active, never on
                     // deactivation or on setting the same value again.
-                    var isActiveChanged = value && value != isActive;
+                    var becameActive = value && value != isActive;
 
-                    if (isActiveChanged)
+                    if (becameActive)
                     {
                         Analytics.TrackScreen(TrackingName);
                     }

@@ -50,17 +50,15 @@ namespace BrasaBex.ViewModels.Validations
         public bool DisplayErrors { get => displayErrors; set => SetProperty(ref displayErrors, value); }
 
         /// <summary>
-        /// Errors is replaced with a new list rather than changed in place, so bound views get a
+        /// The old Errors list is cleared, then replaced with a new one, so bound views get a
         /// change notification.
         /// </summary>
         public bool Validate()
         {
             Errors.Clear();
 
-            var errors = validations.Where(v => !v.Check(Value))
+            Errors = validations.Where(v => !v.Check(Value))
                 .Select(v => v.ValidationMessage).ToList();
-
-            Errors = errors;
             IsValid = !Errors.Any();
 
             return IsValid;
