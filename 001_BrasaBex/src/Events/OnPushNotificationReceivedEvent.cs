@@ -3,7 +3,7 @@ using Prism.Events;
 namespace BrasaBex.Events
 {
     /// <summary>
-    /// Payload is an id and message text pair.
+    /// Payload is the notification id and its deep link.
     /// </summary>
-    public class OnPushNotificationReceivedEvent : PubSubEvent<(string id, string message)> { }
+    public class OnPushNotificationReceivedEvent : PubSubEvent<(string id, string deeplink)> { }
 }

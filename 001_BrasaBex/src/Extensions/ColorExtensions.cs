@@ -14,9 +14,7 @@ namespace BrasaBex.Extensions
             var green = (int) (color.G * 255);
             var blue = (int) (color.B * 255);
             var alpha = (int) (color.A * 255);
-            var hex = $"#{red:X2}{green:X2}{blue:X2}{alpha:X2}";
-
-            return hex;
+            return $"#{red:X2}{green:X2}{blue:X2}{alpha:X2}";
         }
     }
 }

@@ -79,8 +79,8 @@ namespace BrasaBex.Services
             // Chat unread count is cleared before the cache is read back, so the badge shows
             // offers only.
             await notificationService.UpdateCachedUnreadNotificationsCount(null, 0);
-            UnreadNotificationsStatus totalCount = await notificationService.GetCachedUnreadNotificationsStatus();
-            await appBadgeService.SetBadgeCount(totalCount.OffersCount);
+            UnreadNotificationsStatus unreadStatus = await notificationService.GetCachedUnreadNotificationsStatus();
+            await appBadgeService.SetBadgeCount(unreadStatus.OffersCount);
         }
     }
 }

@@ -40,12 +40,11 @@ namespace BrasaBex.Services
 
         public async Task RefreshContentAsync(SessionCallSource source, bool force = false)
         {
-            byte[] cachedSessionBytes;
             try
             {
                 // A missing cache key means the app has never stored content, so the bundled
                 // content is loaded and no session is opened on this call.
-                cachedSessionBytes = await repository.Get(ContentCacheKey);
+                await repository.Get(ContentCacheKey);
             }
             catch (KeyNotFoundException)
             {
@@ -144,9 +143,7 @@ namespace BrasaBex.Services
             var c = await CachedContent();
 
             // An expired menu entry is treated as absent here, matching the filter in MenuItems.
-            var menuItem = c.Menu.SingleOrDefault(m => (m.ExpirationDateUtc == null || m.ExpirationDateUtc > DateTime.UtcNow) && m.Id == id);
-
-            return menuItem;
+            return c.Menu.SingleOrDefault(m => (m.ExpirationDateUtc == null || m.ExpirationDateUtc > DateTime.UtcNow) && m.Id == id);
         }
 
         IObservable<IList<T>> Search<T>(Func<Content, IList<T>> query)
@@ -238,16 +235,14 @@ namespace BrasaBex.Services
 
             // The content is read again after any reset or initial load, so the caller gets
             // whatever the cache holds after the fallback has run.
-            c = await repository.GetObject<Content>(ContentCacheKey);
-
-            return c;
+            return await repository.GetObject<Content>(ContentCacheKey);
         }
 
         /// <summary>
         /// Content counts as valid only when it has at least one category and at least one menu
         /// entry; a null object or null lists also count as invalid.
         /// </summary>
-        bool IsValidContent(Content content) => content?.Categories?.Any() == true && content?.Menu?.Any() == true && content?.Categories?.Any() == true;
+        bool IsValidContent(Content content) => content?.Categories?.Any() == true && content?.Menu?.Any() == true;
  
         async Task ResetCacheContent()
         {
@@ -261,7 +256,7 @@ namespace BrasaBex.Services
             {
                 // The bundled content is the fetch function, so it is written into the cache under
                 // the same key that API content uses later.
-                Content c = await repository.GetAndFetchLatest<Content>(ContentCacheKey, () => LocalContentProvider.GetApplicationInitialContentAsync());
+                await repository.GetAndFetchLatest<Content>(ContentCacheKey, () => LocalContentProvider.GetApplicationInitialContentAsync());
                 OnNewContentReceived();
             }
             catch (Exception x)

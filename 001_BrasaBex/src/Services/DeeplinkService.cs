@@ -46,7 +46,7 @@ namespace BrasaBex.Services
                         case nameof(NotificationDetailPage):
                             return GetNotificationNavigationDetails(id);
                         case nameof(MenuPage):
-                            return GetMenuNotificationDetails(id);
+                            return GetMenuNavigationDetails(id);
                     }
                 }
                 catch(ArgumentException ex)
@@ -154,9 +154,9 @@ namespace BrasaBex.Services
 
         private async Task<NavigationDetails> GetCategoryNavigationDetails(string id)
         {
-            if (int.TryParse(id, out var itemId))
+            if (int.TryParse(id, out var categoryId))
             {
-                var category = await contentService.GetCategory(itemId);
+                var category = await contentService.GetCategory(categoryId);
 
                 if (category != null)
                 {
@@ -201,7 +201,7 @@ namespace BrasaBex.Services
         /// <summary>
         /// The raw id segment is passed through unchecked as the last argument.
         /// </summary>
-        private NavigationDetails GetMenuNotificationDetails(string id)
+        private NavigationDetails GetMenuNavigationDetails(string id)
         {
             return new NavigationDetails(nameof(MenuPage), null, false, id);
         }

@@ -19,7 +19,7 @@ namespace BrasaBex.Services
         /// </summary>
         Task UpdateCachedUnreadNotificationsCount(int? offersCount, int? chatCount = null);
         Task UpdateCachedUnreadNotificationsStatus(UnreadNotificationsStatus status);
-        Task RemoveNotificationFromLocalCache(Guid guid);
+        Task RemoveNotificationFromLocalCache(Guid notificationId);
         Task<bool> RemoveNotification(Guid notificationId);
         /// <summary>
         /// ReadNotification and MarkAsReadInLocalCache are separate members, so callers choose

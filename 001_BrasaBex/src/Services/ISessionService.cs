@@ -17,7 +17,7 @@ namespace BrasaBex.Services
     }
 
     /// <summary>
-    /// Failure reasons for session calls; names are kept as spelled.
+    /// Failure reasons for session calls.
     /// </summary>
     public enum SessionErrorStatus
     {

@@ -98,10 +98,10 @@ namespace BrasaBex.Services
             await cache.InsertObject("UnreadNotificationsCountCacheKey", status);
         }
 
-        public async Task RemoveNotificationFromLocalCache(Guid guid)
+        public async Task RemoveNotificationFromLocalCache(Guid notificationId)
         {
             var notificationList = await cache.GetObject<NotificationList>(NotificationListCacheKey);
-            var notification = notificationList.Notifications.FirstOrDefault(n => n.NotificationId == guid);
+            var notification = notificationList.Notifications.FirstOrDefault(n => n.NotificationId == notificationId);
             if (notification is not null)
             {
                 notificationList.Notifications.Remove(notification);
@@ -220,11 +220,11 @@ namespace BrasaBex.Services
         {
             var session = await sessionService.OpenSession(SessionCallSource.Profile);
 
-            var notification =
+            var response =
                 await Execute(() => notificationApi.FetchNotification(session.SessionToken!, notificationId),
                     DefaultPolicy);
 
-            return notification.Notification;
+            return response.Notification;
         }
     }
 }

@@ -96,12 +96,10 @@ namespace BrasaBex.Services
 			// Cache-only path; it fails or returns no value when nothing has been stored yet.
 			if (localOnly)
 			{
-				var cachedSettings = await cache.GetObject<ProfileSettings>(ProfileSettingsCacheKey);
-				return cachedSettings;
+				return await cache.GetObject<ProfileSettings>(ProfileSettingsCacheKey);
 			}
 
-			var freshSettings = (await Execute(() => profileApi.FetchSettings(session.SessionToken), DefaultPolicy)).Settings;
-			return freshSettings;
+			return (await Execute(() => profileApi.FetchSettings(session.SessionToken), DefaultPolicy)).Settings;
 		}
 	}
 }

@@ -111,8 +111,8 @@ namespace BrasaBex.Services
             {
                 // The two-second wait comes before the booking lookup and the chat opening.
                 await Task.Delay(TimeSpan.FromSeconds(2));
-                var vendorId = await deeplinkService.GetBookingInfo(deeplink);
-                await chatService.OpenChat(vendorId);
+                var bookingInfo = await deeplinkService.GetBookingInfo(deeplink);
+                await chatService.OpenChat(bookingInfo);
             }
             else
             {

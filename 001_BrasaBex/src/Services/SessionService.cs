@@ -28,7 +28,7 @@ namespace BrasaBex.Services
     {
         private const string SessionInfoCacheKey = nameof(SessionInfo);
         private const string TimeToRefreshKey = "TIME_TO_REFRESH_CONTENT";
-        private const string TimeToChangeImage = "TIME_TO_CHANGE_IMAGE";
+        private const string TimeToChangeImageKey = "TIME_TO_CHANGE_IMAGE";
 
         /// <summary>
         /// Static and sized one, so every instance of this service shares a single gate and only
@@ -249,7 +249,7 @@ namespace BrasaBex.Services
                 await settingsService.Set("TimeToRefreshContent", timeToRefresh);
             }
 
-            if (session.Settings.TryGetValue(TimeToChangeImage, out temp) &&
+            if (session.Settings.TryGetValue(TimeToChangeImageKey, out temp) &&
                 double.TryParse(temp, out var timeToChangeImage))
             {
                 await settingsService.Set("TimeToChangeImage", timeToChangeImage);

@@ -78,11 +78,11 @@ namespace BrasaBex.Repository.Local
                 // The date set is the time of this run, not the real sign-up time.
                 userProfile.SignUpDate = DateTime.UtcNow;
                 cache.InsertObject(UserDetailsKey, userProfile)
-                     .Subscribe(OnUserMigratioSuccess, OnMigrateUserProfileError);
+                     .Subscribe(OnUserMigrationSuccess, OnMigrateUserProfileError);
             }
         }
 
-        void OnUserMigratioSuccess(System.Reactive.Unit unit)
+        void OnUserMigrationSuccess(System.Reactive.Unit unit)
         {
             Log.Debug("User Migration Success!");
         }

@@ -5,7 +5,7 @@ namespace BrasaBex.Services.Wrappers
     public class DateTimeWrapper : IDateTimeWrapper
     {
         /// <summary>
-        /// Returns local time, not UTC, so that callers can be given a fixed clock in tests.
+        /// Returns local time, not UTC.
         /// </summary>
         public DateTime GetCurrentDateTime()
         {
